@@ -1,0 +1,12 @@
+using System;
+
+namespace BelreRo.Networking
+{
+    /// <summary>
+    /// Kinds of networked data; EndOfDate presumably terminates a packet.
+    /// </summary>
+    public enum Date_Type
+    {
+        Score, Admin_Score, Object, EndOfDate,
+    }
+}
