@@ -216,11 +216,11 @@ namespace BelreRo
             this._RenderOrder = Procedure;
             if (Reset)
             {
-                // Reverse restarts from the rightmost frame and Normal from the leftmost. Any
+                // Reverse restarts from the rightmost frame and Forward from the leftmost. Any
                 // other order leaves CurrentFrame untouched.
                 if (Procedure == AnimationOrder.Reverse) 
                     CurrentFrame = _NumberOfFrames - 1; 
-                if (Procedure == AnimationOrder.Normal) 
+                if (Procedure == AnimationOrder.Forward) 
                     CurrentFrame = 0; 
                 this._Ended = false;
                 // A resetting call always restarts playback. Use the overload with Start to reset
@@ -243,7 +243,7 @@ namespace BelreRo
                 _Current_Frame_Druation = 0;
                 if (Procedure == AnimationOrder.Reverse)
                     CurrentFrame = _NumberOfFrames - 1;
-                if (Procedure == AnimationOrder.Normal)
+                if (Procedure == AnimationOrder.Forward)
                     CurrentFrame = 0;
                 this._Ended = false;
                 this.Animate = Start;
@@ -317,10 +317,10 @@ namespace BelreRo
                     }
 
                     _Render_Rectangle.X = _Frame_Width * CurrentFrame;
-                    // Returning here keeps the Normal branch from also running on the same tick.
+                    // Returning here keeps the Forward branch from also running on the same tick.
                     return;
                 }
-                else if (this.RenderOrder == AnimationOrder.Normal)
+                else if (this.RenderOrder == AnimationOrder.Forward)
                 {
 
                     CurrentFrame++;

@@ -20,9 +20,9 @@ namespace Robot_2
         public TextureAnimation ReversSprite;
         public Texture2D Below;
         /// <summary>
-        /// Starts at the bottom of the level, Gloables.TileSize * Gloables.VerTiles.
+        /// Starts at the bottom of the level, TileClass.TileSize * TileClass.VerTiles.
         /// </summary>
-        public float Height = Gloables.TileSize * Gloables.VerTiles;
+        public float Height = TileClass.TileSize * TileClass.VerTiles;
         public float speed = 33;
         public float SpeedModifyer = 1;
         public float PixelsPerSecond;
@@ -44,7 +44,7 @@ namespace Robot_2
             // Base divisor 33 scales with how far the lava still has to climb, so the divisor
             // shrinks and the lava speeds up as it rises; SpeedModifyer above 1 makes it faster
             // still. At half the level height, speed = 33 * 0.5 / 1 = 16.5.
-            speed = 33*(Height/(Gloables.TileSize * Gloables.VerTiles))/SpeedModifyer;
+            speed = 33*(Height/(TileClass.TileSize * TileClass.VerTiles))/SpeedModifyer;
             // The floor keeps the lava from getting arbitrarily fast near the top: dt / 6.5 is the
             // fastest rate.
             if (speed < 6.5f)
@@ -52,7 +52,7 @@ namespace Robot_2
 
             // Inside this height band the divisor is halved, so the lava climbs twice as fast
             // there. With dt 16.666 and speed 10 it moves 3.33 pixels instead of 1.67.
-            if (Height > (Gloables.TileSize * Gloables.VerTiles) - 8100 && Height < (Gloables.TileSize * Gloables.VerTiles) - 6000)
+            if (Height > (TileClass.TileSize * TileClass.VerTiles) - 8100 && Height < (TileClass.TileSize * TileClass.VerTiles) - 6000)
                 PixelsPerSecond = dt / (speed/2);
             else
                 PixelsPerSecond = dt / speed;
@@ -166,12 +166,12 @@ namespace Robot_2
         public void Reset()
         {
             // Starts the lava 120 px above the level bottom.
-            Height = (Gloables.TileSize * Gloables.VerTiles) - 120;
+            Height = (TileClass.TileSize * TileClass.VerTiles) - 120;
         }
         public void Reset(float start)
         {
             // Restarts the lava three tiles below the given start height, since larger Y is lower.
-            Height = start + Gloables.TileSize*3;
+            Height = start + TileClass.TileSize*3;
         }
     }
 }

@@ -62,9 +62,9 @@ namespace Robot_2
 		{
 			Device = device;
 			
-			// Lower personal best unlocks more stages: at or under 443500 gives 2, 37400 gives 3,
+			// Lower personal best unlocks more stages: at or under 44350 gives 2, 37400 gives 3,
 			// 29850 gives 4; later checks overwrite earlier ones.
-			if(Parent.PersonalBest <= 443500)
+			if(Parent.PersonalBest <= 44350)
 				Parent.Menu.NumberOfStagesAvaiblile = 2;
 
 			if (Parent.PersonalBest <= 37400)
@@ -107,7 +107,7 @@ namespace Robot_2
 
 					stream.Close();
 
-					if(Parent.PersonalBest <= 443500)
+					if(Parent.PersonalBest <= 44350)
 						Parent.Menu.NumberOfStagesAvaiblile = 2;
 
 					if (Parent.PersonalBest <= 37400)

@@ -167,7 +167,7 @@ namespace Robot_2
                         Enabled = false;
                         if (NotTriggered)
                         {
-                            Parnet.DisaperEffect.Trigger(new Vector2(x * Gloables.TileSize + 68, y * Gloables.TileSize + 20));
+                            Parnet.DisaperEffect.Trigger(new Vector2(x * TileClass.TileSize + 68, y * TileClass.TileSize + 20));
                             NotTriggered = false;
                         }
                     }
@@ -208,9 +208,9 @@ namespace Robot_2
                             }
                             // Effects and rumble run only when the tile is less than 500 px above
                             // the player's Y.
-                            if (Parnet.Player.Pos.Y + 500 > y * Gloables.TileSize)
+                            if (Parnet.Player.Pos.Y + 500 > y * TileClass.TileSize)
                             {
-                                Parnet.ExsplostionEffect.Trigger(new Vector2(x, y) * Gloables.TileSize + new Vector2(65, 25));
+                                Parnet.ExsplostionEffect.Trigger(new Vector2(x, y) * TileClass.TileSize + new Vector2(65, 25));
                                 Parnet.PlayerOne.SetLRumble(0.5f, 100);
                             }
                             // The 3x3 neighbourhood includes this tile. It is read as
@@ -228,9 +228,9 @@ namespace Robot_2
                                     if (tiles[Tx, Ty].Type == 4)
                                     {
                                         tiles[Tx, Ty].Enabled = false;
-                                        if (Parnet.Player.Pos.Y + 500 > y * Gloables.TileSize)
+                                        if (Parnet.Player.Pos.Y + 500 > y * TileClass.TileSize)
                                         {
-                                            Parnet.IceEffect.Trigger(new Vector2(Tx, Ty) * Gloables.TileSize + new Vector2(65, 25));
+                                            Parnet.IceEffect.Trigger(new Vector2(Tx, Ty) * TileClass.TileSize + new Vector2(65, 25));
                                         }
                                     }
                                 }
@@ -250,7 +250,7 @@ namespace Robot_2
         /// Draws this tile
         /// </summary>
         /// <param name="pos">The position of this tile (exceptipn: the x,y values woulfbe 1 tile index off)
-        /// pos x,y would really be Tilepos.X * Gloables.TileSize</param>
+        /// pos x,y would really be Tilepos.X * TileClass.TileSize</param>
         public void Draw(ref SpriteBatch sb, Vector2 pos, ref Vector2 Camera)
         {
             if (Enabled)

@@ -45,7 +45,7 @@ namespace Robot_2
 
 				if (thisrect.Intersects(tilerect))
 				{
-					if (parent.Tiles[tp.X, tp.Y].Type != TileType.Nothing && parent.Tiles[tp.X, tp.Y].Enabled == true)
+					if (parent.Tiles[tp.X, tp.Y].Type != 0 && parent.Tiles[tp.X, tp.Y].Enabled == true)
 					{
 						alive = false;
 					}

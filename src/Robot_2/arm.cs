@@ -67,7 +67,7 @@ namespace Robot_2
         public void Reset()
         {
             Angle = 0;
-            Pos = new Vector2(11, 740) * Gloables.TileSize;
+            Pos = new Vector2(11, 740) * TileClass.TileSize;
             // Pivot at the top centre of the arm texture, used as the rotation origin when
             // drawing.
             _rotpos = new Vector2(Arm.Width / 2f, 5);
@@ -103,9 +103,9 @@ namespace Robot_2
             {
                 // Catch zones are three tile-sized boxes at x 450, 500 and 550, world y 37250,
                 // tested against the player's position point.
-                if (new Rectangle(500, 37250, Gloables.TileSize, Gloables.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y))
-                    || new Rectangle(450, 37250, Gloables.TileSize, Gloables.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y))
-                    || new Rectangle(550, 37250, Gloables.TileSize, Gloables.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y)))
+                if (new Rectangle(500, 37250, TileClass.TileSize, TileClass.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y))
+                    || new Rectangle(450, 37250, TileClass.TileSize, TileClass.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y))
+                    || new Rectangle(550, 37250, TileClass.TileSize, TileClass.TileSize).Contains(new Point((int)playerpos.X, (int)playerpos.Y)))
                 {
                     CatchPlayer();
                 }
@@ -162,7 +162,7 @@ namespace Robot_2
             Angle = Angle + (anglevel * (dt / 16.666f));
             cam.X = 0;
             // The camera is locked to the arm while carrying, one tile below its Y.
-            cam.Y = (Pos.Y + Gloables.TileSize);
+            cam.Y = (Pos.Y + TileClass.TileSize);
             
             if (parent.CameraShakeTime > 0)
             {

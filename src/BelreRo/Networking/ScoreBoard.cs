@@ -17,14 +17,6 @@ using Robot_2;
 
 namespace BelreRo.Networking
 {
-    public enum Sort_By_Category
-    {
-        Name_Ascending,
-        Name_Descending,
-        Score_Ascending,
-        Score_Descending    
-    }
-
     public class ScoreBoard
     {
         //this class saves the following information
@@ -641,7 +633,7 @@ namespace BelreRo.Networking
             // load the high scores
             try
             {
-                FileStream file = File.OpenRead(ContentRootDir + "\\" + FileName);
+                FileStream file = File.OpenRead(Path.Combine(ContentRootDir, FileName));
 
                 List<HighScoreLevel> Scores = new List<HighScoreLevel>();
                 XmlSerializer serializer =
@@ -670,7 +662,7 @@ namespace BelreRo.Networking
 
                 file.Close();
 
-                file = File.OpenRead(ContentRootDir + "\\" + RemoveFileName);
+                file = File.OpenRead(Path.Combine(ContentRootDir, RemoveFileName));
                 serializer =
                     new XmlSerializer(typeof(List<HighScoreLevel>));
                 RemoveList = (List<HighScoreLevel>)serializer.Deserialize(file);
