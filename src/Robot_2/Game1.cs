@@ -355,11 +355,11 @@ namespace Robot_2
             EffectRender.LoadContent(Content);
 
             //loading effects
-            ExsplostionEffect = Content.Load<ParticleEffect>(@"Effects\Explosion_new");
+            ExsplostionEffect = Content.Load<ParticleEffect>(@"effects\Explosion_new");
             ExsplostionEffect.LoadContent(Content);
             ExsplostionEffect.Initialise();
 
-            IceEffect = Content.Load<ParticleEffect>(@"Effects/iceparticals");
+            IceEffect = Content.Load<ParticleEffect>(@"effects/iceparticals");
             IceEffect.LoadContent(Content);
             IceEffect.Initialise();
 

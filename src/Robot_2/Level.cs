@@ -456,7 +456,7 @@ namespace Robot_2
 
         public void Load(ref TileClass[,] tiles, Texture2D[] tilestex, ref List<ObjectClass> gameobjects, Microsoft.Xna.Framework.Content.ContentManager content, Game1 parent)
         {
-            Stream file = File.OpenRead(content.RootDirectory + "\\Level.lvl");
+            Stream file = File.OpenRead(Path.Combine(content.RootDirectory, "Level.lvl"));
             XmlSerializer formater = new XmlSerializer(typeof(FileStruct));
             _Data = (FileStruct)formater.Deserialize(file);
             _Data.Load(ref tiles, ref gameobjects, content, parent);

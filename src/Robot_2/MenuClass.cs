@@ -99,7 +99,7 @@ namespace Robot_2
             Parent = theparent;
             TextAnimations = new AnimationEngine();
             Font = Parent.Content.Load<SpriteFont>("fonts\\medgobbledegook");
-            LargeFont = Parent.Content.Load<SpriteFont>("fonts\\Largegobbledegook");
+            LargeFont = Parent.Content.Load<SpriteFont>("fonts\\largegobbledegook");
             Logo = Parent.Content.Load<Texture2D>("imgs\\gui\\logo");
             PressAToPlay = theparent.Content.Load<Texture2D>("imgs\\gui\\pressatoplay");
             MenuMove = Parent.Content.Load<SoundEffect>("audio\\effects\\optionmove");

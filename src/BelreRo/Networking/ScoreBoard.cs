@@ -102,6 +102,7 @@ namespace BelreRo.Networking
         
         
         Thread T;
+        volatile bool Stopped = false;
         bool _Busy = false;
         bool RemoveBadScores = false;
 
@@ -122,7 +123,7 @@ namespace BelreRo.Networking
             if(Run_On_New_Thread)
             {
                  T = new Thread(new ThreadStart(ThreadUpdate));
-            
+                T.IsBackground = true;
                 T.Start();
             }
 
@@ -133,7 +134,9 @@ namespace BelreRo.Networking
         {
             if (T != null)
             {
-                T.Abort();
+                // Thread.Abort is not supported on .NET: the thread's loop ends once Stopped is set.
+                Stopped = true;
+                _WaitOn.Set();
             }
         }
 
@@ -772,7 +775,7 @@ namespace BelreRo.Networking
 
         public void ThreadUpdate()
         {
-            while (true)
+            while (!Stopped)
             {
                 _WaitOn.WaitOne();
                 ScoreBoardUpdate();
