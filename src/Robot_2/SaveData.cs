@@ -42,9 +42,9 @@ namespace Robot_2
 				StorageContainer container = Device.EndOpenContainer(result);
 				Stream stream = container.CreateFile(filename);
 
-				// Best time is truncated to int, and an infinite best does not become a meaningful
-				// stored value.
-				Data = new ProfileData(Parent.Attempts, (int)Parent.PersonalBest);
+				// Best time is truncated to int. An infinite best (no time yet) is stored negative, as
+				// the x86 cast gave, so OnLoad restores infinity; .NET's cast would store int.MaxValue.
+				Data = new ProfileData(Parent.Attempts, float.IsPositiveInfinity(Parent.PersonalBest) ? -1 : (int)Parent.PersonalBest);
 
 				XmlSerializer ser = new XmlSerializer(typeof(ProfileData));
 				ser.Serialize(stream, Data);
