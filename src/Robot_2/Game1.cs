@@ -1346,6 +1346,9 @@ namespace Robot_2
                         {
                             CurrentHighestPoint = Player.Pos.Y;
                         }
+                        // Row 0 is the frame, so a player in row 1 has reached the top of the tower.
+                        if (Player.Pos.Y < TileClass.TileSize * 2)
+                            SetCompeateGame();
                     }
 
                     if (SlowDownTimeRemaining > 0)
@@ -1443,9 +1446,7 @@ namespace Robot_2
                                     //time shift
                                     Player.TimeBombs += 1;
                                     TimeBombPickUP.Play();
-                                    // This sets TimerLifeIcon, not TimerTimeIcon, though it starts
-                                    // the time icon animation.
-                                    TimerLifeIcon = 0.4f;
+                                    TimerTimeIcon = 0.4f;
                                     TotalTimerTime = 0;
                                     AnimateTimeIcon = true;
                                     CurrentScore += 50;
@@ -2136,6 +2137,11 @@ namespace Robot_2
                 guiBatch.Draw(Menu_Button, new Vector2(540, 170), Color.White);
                 guiBatch.DrawString(GameFont, "Resume", new Vector2(590, 190), Color.White);
             }
+            else if (PersonalBest < float.PositiveInfinity)
+            {
+                guiBatch.Draw(Menu_Button, new Vector2(540, 170), Color.White);
+                guiBatch.DrawString(GameFont, "Pratice", new Vector2(590, 190), Color.White);
+            }
             guiBatch.Draw(Menu_Button, new Vector2(540, 350), Color.White);
 
             if (!PraticeMode)
@@ -2489,9 +2495,7 @@ namespace Robot_2
                         }
                         else
                         {
-                            // This passes the position in tile units, not multiplied by 50 as the
-                            // editor branch does.
-                            Player.Set(PraticeStartPos);
+                            Player.Set(PraticeStartPos * 50);
                             for (int i = 0; i < GameTurrets.Count; i++)
                             {
                                 GameTurrets[i].Actiavated = true;
@@ -2545,8 +2549,9 @@ namespace Robot_2
                 if ((Kb.IsKeyDown(Keys.Up) & LastKb.IsKeyUp(Keys.Up)) || (Pad.DPad.Up == ButtonState.Pressed & LastPad.DPad.Up == ButtonState.Released) || (Pad.ThumbSticks.Left.Y > 0.1f && LastPad.ThumbSticks.Left.Y < 0.1f))
                 {
                     CurrentOpt--;
-                    // A game over has no Resume entry, so the cursor cannot move above option 2.
-                    if (GameOver)
+                    // A game over has no Resume entry: its first entry is practice, which needs a
+                    // personal best, so without one the cursor cannot move above option 2.
+                    if (GameOver && PersonalBest == float.PositiveInfinity)
                     {
                         if (CurrentOpt < 2)
                             CurrentOpt = 2;

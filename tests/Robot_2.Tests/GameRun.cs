@@ -16,14 +16,25 @@ namespace Robot_2.Tests
         public readonly Game1 Game;
         public readonly TempFolder Storage = new TempFolder();
 
-        public GameRun()
+        readonly object platform;
+        readonly MethodInfo pumpEvents;
+
+        /// <param name="pad">attach the stand-in controller, as the README's run command does</param>
+        public GameRun(bool pad = false)
         {
             StorageDevice.Folder = Storage.Path;
             Guide.SimulateTrialMode = true;
             for (PlayerIndex i = PlayerIndex.One; i <= PlayerIndex.Four; i++)
                 Gamer.SignedInGamers.SignOut(i);
+            if (pad)
+                typeof(ProjectMercury.ParticleEffect).Assembly.GetType("StartupHook").GetMethod("Initialize").Invoke(null, null);
             Game = new Game1();
+            // RunOneFrame does not read SDL's events, where a controller is announced.
+            platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game);
+            pumpEvents = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
             Frames(5);
+            for (int i = 0; pad && i < 100 && !GamePad.GetState(PlayerIndex.One).IsConnected; i++)
+                Frames(1);
         }
 
         /// <summary>The keys the game reads as held down (MonoGame's own keyboard list).</summary>
@@ -37,7 +48,10 @@ namespace Robot_2.Tests
         {
             Hold(held);
             for (int i = 0; i < count; i++)
+            {
+                pumpEvents.Invoke(platform, null);
                 Game.RunOneFrame();
+            }
         }
 
         public void Press(params Keys[] keys)
@@ -51,6 +65,16 @@ namespace Robot_2.Tests
         {
             Press(Keys.Enter);
             Frames(70);
+        }
+
+        /// <summary>Claims the game and starts the climb from Section One, past "Get Ready".</summary>
+        public void StartClimb()
+        {
+            Claim();
+            Press(Keys.Enter);
+            Press(Keys.Enter);
+            Frames(130);
+            Press(Keys.Enter);
         }
 
         public void Dispose()
