@@ -61,8 +61,7 @@ namespace BelreRo.Networking
                     Pw.Write(Level);
 
                     
-                    // ToFileTime gives a long but Read takes a double, so both ends must agree on
-                    // this field's width.
+                    // The date goes as a file time, a long, and Read reads it back as one.
                     Pw.Write(Score.Date.ToFileTime());
                     Pw.Write(Score.DeleteScore);
                     Pw.Write(Score.Name);
@@ -113,9 +112,7 @@ namespace BelreRo.Networking
                     return;
                 }
                 Level = Pr.ReadString();
-                // Large file-time values lose precision going through double, so the read date can
-                // be off by a few ticks.
-                Score.Date = DateTime.FromFileTime((long)Pr.ReadDouble());
+                Score.Date = DateTime.FromFileTime(Pr.ReadInt64());
                 Score.DeleteScore = Pr.ReadBoolean();
                 Score.Name = Pr.ReadString();
                 Score.PrimaryKey = Pr.ReadString();
