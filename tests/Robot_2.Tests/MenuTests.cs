@@ -235,14 +235,16 @@ namespace Robot_2.Tests
                             window = Xdotool("search --pid " + game.Id).Split('\n')[0].Trim();
                         }
                         Xdotool("windowfocus " + window);
-                        Thread.Sleep(2000);
-                        foreach (string key in new[] { "Return", "Right", "Right", "Right", "Return" })
+                        // The claim opens the profile's storage container, which shows it was seen.
+                        string profile = Path.Combine(storage.Path, "profile");
+                        for (int i = 0; i < 10 && !Directory.Exists(profile); i++)
                         {
-                            Xdotool("keydown " + key);
-                            Thread.Sleep(150);
-                            Xdotool("keyup " + key);
-                            Thread.Sleep(300);
+                            Key("Return");
+                            for (int wait = 0; wait < 40 && !Directory.Exists(profile); wait++)
+                                Thread.Sleep(100);
                         }
+                        foreach (string key in new[] { "Right", "Right", "Right", "Return" })
+                            Key(key);
                         Assert.True(game.WaitForExit(20000));
                         Assert.Equal(0, game.ExitCode);
                     }
@@ -253,6 +255,14 @@ namespace Robot_2.Tests
                     }
                 }
             }
+        }
+
+        static void Key(string key)
+        {
+            Xdotool("keydown " + key);
+            Thread.Sleep(150);
+            Xdotool("keyup " + key);
+            Thread.Sleep(350);
         }
 
         static string Xdotool(string arguments)
