@@ -10,9 +10,9 @@ using Microsoft.Xna.Framework.Storage;
 
 namespace Microsoft.Xna.Framework.Net
 {
-    public enum NetworkSessionType { Local, SystemLink, PlayerMatch, Ranked }
+    public enum NetworkSessionType { PlayerMatch }
 
-    public enum SendDataOptions { None, Reliable, InOrder, ReliableInOrder, Chat }
+    public enum SendDataOptions { ReliableInOrder }
 
     public class PacketWriter : BinaryWriter
     {
@@ -84,17 +84,9 @@ namespace Microsoft.Xna.Framework.Net
 
     public class GamerCollection<T> : List<T> where T : NetworkGamer { }
 
-    public class GamerJoinedEventArgs : EventArgs
-    {
-        public GamerJoinedEventArgs(NetworkGamer gamer) { Gamer = gamer; }
-        public NetworkGamer Gamer { get; private set; }
-    }
+    public class GamerJoinedEventArgs : EventArgs { }
 
-    public class GamerLeftEventArgs : EventArgs
-    {
-        public GamerLeftEventArgs(NetworkGamer gamer) { Gamer = gamer; }
-        public NetworkGamer Gamer { get; private set; }
-    }
+    public class GamerLeftEventArgs : EventArgs { }
 
     public class GameStartedEventArgs : EventArgs { }
 
@@ -237,7 +229,7 @@ namespace Microsoft.Xna.Framework.Net
                     if (gamer == null || session.Started || !SharedSession.Open.Contains(session) || session.Members.Count >= session.MaxGamers)
                         throw new InvalidOperationException("The session can no longer be joined.");
                     NetworkSession joined = new NetworkSession(session, gamer);
-                    session.Raise(m => m.OnGamerJoined(joined.LocalGamers[0]));
+                    session.Raise(m => { if (m.GamerJoined != null) m.GamerJoined(m, new GamerJoinedEventArgs()); });
                     session.Members.Add(joined);
                     return joined;
                 }
@@ -280,12 +272,6 @@ namespace Microsoft.Xna.Framework.Net
                 action(this);
         }
 
-        void OnGamerJoined(NetworkGamer gamer)
-        {
-            if (GamerJoined != null)
-                GamerJoined(this, new GamerJoinedEventArgs(gamer));
-        }
-
         public void Dispose()
         {
             lock (SharedSession.Open)
@@ -296,8 +282,7 @@ namespace Microsoft.Xna.Framework.Net
                 shared.Members.Remove(this);
                 if (shared.Members.Count == 0)
                     SharedSession.Open.Remove(shared);
-                NetworkGamer gamer = LocalGamers[0];
-                shared.Raise(m => { if (m.GamerLeft != null) m.GamerLeft(m, new GamerLeftEventArgs(gamer)); });
+                shared.Raise(m => { if (m.GamerLeft != null) m.GamerLeft(m, new GamerLeftEventArgs()); });
             }
         }
     }

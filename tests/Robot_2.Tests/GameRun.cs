@@ -67,14 +67,14 @@ namespace Robot_2.Tests
             Frames(70);
         }
 
-        /// <summary>Claims the game and starts the climb from Section One, past "Get Ready".</summary>
+        /// <summary>Claims the game and starts the climb from Section One, past "Get Ready" and with no tutorials.</summary>
         public void StartClimb()
         {
             Claim();
+            Game.ShowTutorial = false;
             Press(Keys.Enter);
             Press(Keys.Enter);
             Frames(130);
-            Press(Keys.Enter);
         }
 
         public void Dispose()

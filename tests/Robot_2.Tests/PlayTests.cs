@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using BelreRo;
-using BelreRo.Audio;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
@@ -63,7 +61,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 // The first rock stair is row 992, columns 9 to 11; bomb tiles lie on row 995.
                 game.Player.Pos = new Vector2(450, 992 * 50 - 40);
@@ -86,7 +83,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 TileClass[,] tiles = game.Tiles;
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 2 }, new[] { tiles[5, 994].Type, tiles[9, 992].Type, tiles[13, 990].Type, tiles[17, 988].Type, tiles[13, 986].Type, tiles[9, 984].Type, tiles[5, 982].Type });
@@ -97,10 +93,15 @@ namespace Robot_2.Tests
                 Assert.False(tiles[13, 990].Enabled);
 
                 // Type 6 throws a hard landing back up.
-                game.Player.Pos = new Vector2(450, 984 * 50 - 200);
+                game.Player.Pos = new Vector2(450, 984 * 50 - 100);
                 game.Player.Vel = new Vector2(0, 20);
-                run.Frames(12);
-                Assert.True(game.Player.Vel.Y < 0 || game.Player.Pos.Y < 984 * 50 - 60);
+                bool thrown = false;
+                for (int i = 0; i < 20 && !thrown; i++)
+                {
+                    run.Frames(1);
+                    thrown = game.Player.Vel.Y < -10;
+                }
+                Assert.True(thrown);
 
                 // Type 7 costs health on contact.
                 float health = game.Player.Helth;
@@ -133,7 +134,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 TurretClass turret = game.GameTurrets[0];
                 game.Player.Pos = turret.Pos + new Vector2(150, -10);
@@ -165,7 +165,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 game.Player.AddCheckPoint(new Vector2(500, 49000));
                 game.Player.AddLife(new Vector2(500, 49000));
@@ -194,7 +193,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 run.Press(Keys.Escape);
                 Assert.True(game.InGameMenu);
@@ -233,7 +231,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 game.PersonalBest = 40000;
                 game.Player.Helth = -1;
@@ -276,7 +273,6 @@ namespace Robot_2.Tests
             using (GameRun run = new GameRun(pad: true))
             {
                 Game1 game = run.Game;
-                game.ShowTutorial = false;
                 run.StartClimb();
                 game.Player.Pos = new Vector2(300, 60);
                 run.Frames(2);
