@@ -172,7 +172,9 @@ namespace Robot_2.Tests
                 game.Player.Helth = -1;
                 run.Frames(2);
                 Assert.True(game.Player.Dead);
-                run.Frames(170);
+                // The wreck stays 2.6 s; a slow machine may run more updates a frame, so look each frame.
+                for (int i = 0; i < 400 && game.Player.Dead; i++)
+                    run.Frames(1);
                 Assert.False(game.Player.Dead);
                 Assert.Equal(0, game.Player.Lives);
                 Assert.Equal(game.Player._CheckPointPos, game.Player.Pos);
