@@ -34,18 +34,22 @@ namespace Robot_2.Tests
                 host.Add_Score("Ann", 10, "lvl1");
                 guest.Add_Score("Bob", 20, "lvl1");
                 guest.Add_Score("Cid", 5, "lvl1", false);
+                string[] many = Enumerable.Range(0, 41).Select(i => "p" + i).ToArray(); // with Bob, more than a packet's 30
+                for (int i = 0; i < many.Length; i++)
+                    guest.Add_Score(many[i], 100 + i, "lvl1");
 
                 // The host looks first and, finding nobody, hosts; the guest then finds and joins it.
                 for (int i = 0; i < 45; i++)
                     host.Update(500);
-                for (int i = 0; i < 200 && (host.LevelScores["lvl1"].Scores.Count < 2 || guest.LevelScores["lvl1"].Scores.Count < 3); i++)
+                for (int i = 0; i < 200 && (host.LevelScores["lvl1"].Scores.Count < 43 || guest.LevelScores["lvl1"].Scores.Count < 44); i++)
                 {
                     host.Update(500);
                     guest.Update(500);
                 }
 
-                Assert.Equal(new[] { "bob", "ann" }, host.LevelScores["lvl1"].Scores.Select(s => s.Name));
-                Assert.Equal(new[] { "bob", "ann", "cid" }, guest.LevelScores["lvl1"].Scores.Select(s => s.Name));
+                string[] shared = many.Reverse().Append("bob").ToArray();
+                Assert.Equal(shared.Append("ann"), host.LevelScores["lvl1"].Scores.Select(s => s.Name));
+                Assert.Equal(shared.Append("ann").Append("cid"), guest.LevelScores["lvl1"].Scores.Select(s => s.Name));
             }
             finally
             {

@@ -1269,7 +1269,7 @@ namespace BelreRo.Networking
                                     Score.Write(ref _packetWriter);
                                     NumberOfScoresSent++;
 
-                                    if (NumberOfScoresSent > NumberOfScoresToSenderPerPacket)
+                                    if (NumberOfScoresSent >= NumberOfScoresToSenderPerPacket)
                                     {
 
 
