@@ -445,9 +445,7 @@ namespace Robot_2
 
         public void Save(ref TileClass[,] tiles, ref List<ObjectClass> gameobjects, ref List<TurretClass> turrets, ref List<UpgradeClass> power, ref List<BackgroundClass> bg)
         {
-            // The file is written to the working directory but read from the content root
-            // directory, so a saved level is not the one loaded unless the paths coincide.
-            Stream file = File.Create("Level.lvl");
+            Stream file = File.Create(Path.Combine("Content", "Level.lvl"));
             _Data = new FileStruct(ref tiles, ref gameobjects, ref turrets, ref power, ref bg);
             XmlSerializer formater = new XmlSerializer(typeof(FileStruct));
             formater.Serialize(file, _Data);

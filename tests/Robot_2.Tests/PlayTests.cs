@@ -287,28 +287,35 @@ namespace Robot_2.Tests
         }
 
         [Fact]
-        public void The_editor_paints_a_tile_saves_the_level_and_loads_the_shipped_one()
+        public void The_editor_paints_a_tile_saves_the_level_and_loads_it_back()
         {
-            using (GameRun run = new GameRun())
+            string level = Path.Combine("Content", "Level.lvl");
+            byte[] shipped = File.ReadAllBytes(level);
+            try
             {
-                Game1 game = run.Game;
-                run.Claim();
-                run.Press(Keys.L);
-                Assert.True(game.Editor_Mode);
-                run.Press(Keys.Down);
-                run.Press(Keys.Down);
-                game.Tiles[5, 10].ChangeTexture(3, game.TileTextures);
+                using (GameRun run = new GameRun())
+                {
+                    Game1 game = run.Game;
+                    run.Claim();
+                    run.Press(Keys.L);
+                    Assert.True(game.Editor_Mode);
+                    run.Press(Keys.Down);
+                    run.Press(Keys.Down);
+                    game.Tiles[5, 10].ChangeTexture(3, game.TileTextures);
 
-                File.Delete("Level.lvl");
-                run.Press(Keys.LeftControl, Keys.S);
-                Assert.Contains("<gametiles>", File.ReadAllText("Level.lvl"));
-                run.Press(Keys.LeftControl, Keys.L);
-                Assert.Equal(0, game.Tiles[5, 10].Type);
-                Assert.Equal(1, game.Tiles[0, 10].Type);
-                File.Delete("Level.lvl");
+                    run.Press(Keys.LeftControl, Keys.S);
+                    game.Tiles[5, 10].ChangeTexture(0, game.TileTextures);
+                    run.Press(Keys.LeftControl, Keys.L);
+                    Assert.Equal(4, game.Tiles[5, 10].Type);
+                    Assert.Equal(1, game.Tiles[0, 10].Type);
 
-                run.Press(Keys.T);
-                Assert.True(game.Game_Mode);
+                    run.Press(Keys.T);
+                    Assert.True(game.Game_Mode);
+                }
+            }
+            finally
+            {
+                File.WriteAllBytes(level, shipped);
             }
         }
 
