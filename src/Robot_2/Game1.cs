@@ -1158,9 +1158,13 @@ namespace Robot_2
 
         public void ClearCompleatedGame()
         {
-            CompleatedGame = true;
+            CompleatedGame = false;
             CompleateGameTimer = 0;
             GameTransistions.FadeFrom(Color.White, 2000);
+            // Back on the pause menu, which keeps the top-of-tower check in UpdateGame from firing
+            // again until the player chooses, and whose Main Menu entry records the climb.
+            InGameMenu = true;
+            CurrentOpt = 1;
         }
 
         public void UpdateCompleatedGame(float dt)
@@ -1180,7 +1184,10 @@ namespace Robot_2
             {
                 if (Kb.IsKeyDown(Keys.Enter))
                 {
-                    GameTransistions.FadeFrom(Color.White, 1000);
+                    if (CompleateGameTimer < 0)
+                        ClearCompleatedGame();
+                    else
+                        GameTransistions.FadeFrom(Color.White, 1000);
                 }
             }
         }

@@ -283,6 +283,21 @@ namespace Robot_2.Tests
                 Color[] pixel = new Color[1];
                 game.GraphicsDevice.GetBackBufferData(new Rectangle(640, 700, 1, 1), pixel, 0, 1);
                 Assert.Equal(Color.White, pixel[0]);
+
+                float top = game.CurrentHighestPoint, score = 49760 - (int)top + game.CurrentScore;
+                run.Press(Keys.Enter);
+                Assert.False(game.CompleatedGame);
+                Assert.True(game.InGameMenu);
+                run.Frames(10);
+                Assert.True(game.InGameMenu);
+                run.Press(Keys.Down);
+                run.Press(Keys.Down);
+                run.Press(Keys.Enter);
+                Assert.False(game.Game_Mode);
+                Assert.False(game.CompleatedGame);
+                Assert.Equal(top, game.PersonalBest);
+                run.Frames(20);
+                Assert.Contains(game.LeaderBoard.LevelScores["lvl1"].Scores, s => s.Score == score);
             }
         }
 
