@@ -50,6 +50,21 @@ namespace Robot_2.Tests
                 string[] shared = many.Reverse().Append("bob").ToArray();
                 Assert.Equal(shared.Append("ann"), host.LevelScores["lvl1"].Scores.Select(s => s.Name));
                 Assert.Equal(shared.Append("ann").Append("cid"), guest.LevelScores["lvl1"].Scores.Select(s => s.Name));
+
+                // A later session, once the guest may join the same host again (five minutes on),
+                // brings the new score and none of the old ones a second time.
+                host.Levels["lvl1"].AllowMoreThanOneScorePerUser = true;
+                guest.Levels["lvl1"].AllowMoreThanOneScorePerUser = true;
+                guest.Add_Score("Dan", 15, "lvl1");
+                for (int i = 0; i < 45; i++)
+                    host.Update(500);
+                for (int i = 0; i < 800; i++)
+                {
+                    host.Update(500);
+                    guest.Update(500);
+                }
+                Assert.Equal(shared.Append("dan").Append("ann"), host.LevelScores["lvl1"].Scores.Select(s => s.Name));
+                Assert.Equal(shared.Append("dan").Append("ann").Append("cid"), guest.LevelScores["lvl1"].Scores.Select(s => s.Name));
             }
             finally
             {
@@ -80,13 +95,17 @@ namespace Robot_2.Tests
         public void A_score_packet_reads_back_what_was_written_and_ends_at_the_end_marker()
         {
             DateTime date = new DateTime(2010, 5, 6, 7, 8, 9, 123);
+            PacketWriter writer = new PacketWriter();
+            // A score with no date cannot go as a file time: it is left out, not half written.
+            Packet_Score undated = new Packet_Score() { _Type = Date_Type.Score, Level = "lvl1" };
+            undated.Score.Name = "old";
+            undated.Write(ref writer);
             Packet_Score written = new Packet_Score() { _Type = Date_Type.Score, Level = "lvl1" };
             written.Score.Name = "ann";
             written.Score.PrimaryKey = "key";
             written.Score.Score = 4321;
             written.Score.Date = date;
             written.Score.DeleteScore = true;
-            PacketWriter writer = new PacketWriter();
             written.Write(ref writer);
             Packet_Score end = new Packet_Score() { _Type = Date_Type.EndOfDate };
             end.Write(ref writer);

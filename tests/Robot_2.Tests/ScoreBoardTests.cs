@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using BelreRo.Networking;
@@ -73,6 +74,27 @@ namespace Robot_2.Tests
             Assert.Equal(50, board.LevelScores["lvl1"].Scores.Count);
             Assert.Equal(60, board.LevelScores["lvl1"].Scores.First().Score);
             Assert.Equal(11, board.LevelScores["lvl1"].Scores.Last().Score);
+        }
+
+        [Fact]
+        public void Scores_added_while_the_board_thread_takes_them_are_all_kept()
+        {
+            // As in the game: the board runs on its own thread, and scores come in between frames.
+            ScoreBoard board = new ScoreBoard(true, new ContentManager(new GameServiceContainer(), "Content"), null);
+            board.AllowSavingLoading = false;
+            for (int i = 0; i < 20000; i++)
+            {
+                board.Add_Score("player" + i, i, "lvl1");
+                board.Update(16);
+                Thread.SpinWait(2000);
+            }
+            for (int i = 0; i < 500 && board.Scores_To_Be_Added > 0; i++)
+                Thread.Sleep(10);
+            Thread.Sleep(500);
+            board.UnloadContent();
+
+            Assert.Equal(0, board.Scores_To_Be_Added);
+            Assert.Equal(Enumerable.Range(19950, 50).Reverse().Select(i => (double)i), board.LevelScores["lvl1"].Scores.Select(s => s.Score));
         }
 
         [Fact]

@@ -22,6 +22,8 @@ namespace BelreRo.Networking
             // Wire codes: Score 0, Admin_Score 1, Object 2, EndOfDate 3; Read uses the same
             // mapping.
             int Type = 0;
+            // Where the record below starts: a record that fails part way is taken back to here.
+            long Start = Pw.BaseStream.Position;
             try
             {
                 switch (_Type)
@@ -52,6 +54,7 @@ namespace BelreRo.Networking
                     Pw.Write("");
                     Pw.Write("");
                     Pw.Write((int)0);
+                    Start = Pw.BaseStream.Position;
                 }
                 //If input we write stuff out
                 if (_Type != Date_Type.Object)
@@ -74,6 +77,9 @@ namespace BelreRo.Networking
             }
             catch
             {
+                // A score with no level, or dated before file times begin, is left out whole, so
+                // the reader never meets half a record.
+                Pw.BaseStream.SetLength(Start);
             }
             base.Write(ref Pw);
         }

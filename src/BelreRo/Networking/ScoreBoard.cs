@@ -172,7 +172,7 @@ namespace BelreRo.Networking
             Score_To_Add.PrimaryKey = DateTime.Now.ToString() + Score_To_Add.Name;
             Score_To_Add.Level = Level_Name;
             Score_To_Add.DeleteScore = false;
-            Scores_To_Add.Enqueue(Score_To_Add);
+            lock (Scores_To_Add) Scores_To_Add.Enqueue(Score_To_Add);
         }
         /// <summary>
         /// adds a score to the calcuating score list
@@ -191,7 +191,7 @@ namespace BelreRo.Networking
             Score_To_Add.PrimaryKey = DateTime.Now.ToString() + Score_To_Add.Name;
             Score_To_Add.Level = Level_Name;
             Score_To_Add.DeleteScore = false;
-            Scores_To_Add.Enqueue(Score_To_Add);
+            lock (Scores_To_Add) Scores_To_Add.Enqueue(Score_To_Add);
         }
 
 
@@ -466,7 +466,7 @@ namespace BelreRo.Networking
                     {
                         if (!temp2.Contains(key.Value.Scores[i].Name.ToLower()))
                         {
-                            temp2.Add(key.Value.Scores[i].Name);
+                            temp2.Add(key.Value.Scores[i].Name.ToLower());
                         }
                         else
                         {
@@ -552,10 +552,11 @@ namespace BelreRo.Networking
             // load the high scores
             if (container.FileExists(FileName))
             {
+                Stream stream = null;
                 try
                     {
                 Levels.Clear();
-                Stream stream = container.OpenFile(FileName, FileMode.Open);
+                stream = container.OpenFile(FileName, FileMode.Open);
 
                 List<HighScoreLevel> Scores = new List<HighScoreLevel>();
                 XmlSerializer serializer =
@@ -590,6 +591,8 @@ namespace BelreRo.Networking
                 }
                 catch
                 {
+                    if (stream != null)
+                        stream.Close();
                 }
                 
             
@@ -616,7 +619,7 @@ namespace BelreRo.Networking
                         LevelScores[key.Key].SortBy = Levels[key.Key].SortBy;
 
                     }
-                    while (Levels[key.Key].Scores.Count > LevelScores[key.Key].Scores.Count)
+                    while (Levels[key.Key].Scores.Count < LevelScores[key.Key].Scores.Count)
                     {
                         LevelScores[key.Key].Scores.RemoveAt(LevelScores[key.Key].Scores.Count - 1);
                     }
@@ -634,9 +637,10 @@ namespace BelreRo.Networking
         void LoadDefaltFile()
         {
             // load the high scores
+            FileStream file = null;
             try
             {
-                FileStream file = File.OpenRead(Path.Combine(ContentRootDir, FileName));
+                file = File.OpenRead(Path.Combine(ContentRootDir, FileName));
 
                 List<HighScoreLevel> Scores = new List<HighScoreLevel>();
                 XmlSerializer serializer =
@@ -678,6 +682,8 @@ namespace BelreRo.Networking
             }
             catch
             {
+                if (file != null)
+                    file.Close();
             }
 
             foreach (KeyValuePair<string, LevelScoreCollection> key in Levels)
@@ -701,7 +707,7 @@ namespace BelreRo.Networking
                     LevelScores[key.Key].MaxNumberOfScores = Levels[key.Key].MaxNumberOfScores;
                     LevelScores[key.Key].SortBy = Levels[key.Key].SortBy;
                 }
-                while (Levels[key.Key].Scores.Count > LevelScores[key.Key].Scores.Count)
+                while (Levels[key.Key].Scores.Count < LevelScores[key.Key].Scores.Count)
                 {
                     LevelScores[key.Key].Scores.RemoveAt(LevelScores[key.Key].Scores.Count - 1);
                 }
@@ -712,9 +718,10 @@ namespace BelreRo.Networking
 
         void OnSave(IAsyncResult Result)
         {
+            StorageContainer container = null;
             try
             {
-                StorageContainer container = HardDisk.EndOpenContainer(Result);
+                container = HardDisk.EndOpenContainer(Result);
 
                 Stream stream = container.CreateFile(FileName);
                 List<HighScoreLevel> Scores = new List<HighScoreLevel>();
@@ -750,11 +757,16 @@ namespace BelreRo.Networking
 
                
                     stream = container.CreateFile(GhostDataFileName);
+                    stream.Close();
                 
 
                 container.Dispose();
             }
-            catch{}
+            catch
+            {
+                if (container != null)
+                    container.Dispose();
+            }
                 _Busy = false;
 
         }
@@ -805,7 +817,7 @@ namespace BelreRo.Networking
                 while (Scores_To_Add.Count > 0 && Status!=Network_Status.InSession )
                 {
                     HighScoreLevel Result_Score = new HighScoreLevel();
-                    Result_Score = Scores_To_Add.Dequeue();
+                    lock (Scores_To_Add) Result_Score = Scores_To_Add.Dequeue();
                     HighScore theresultscore = new HighScore();
                     theresultscore.Name = Result_Score.Name.ToLower();
                     theresultscore.Score = Result_Score.Score;
@@ -913,6 +925,8 @@ namespace BelreRo.Networking
         private void OnGameStarted(object sender, GameStartedEventArgs e)
         {
             Status = Network_Status.InSession;
+            // Each session waits afresh for the other's scores.
+            WaitForDateTimer = 0;
         }
         private void _networkSession_Join(object sender, GamerJoinedEventArgs e)
         {
@@ -992,6 +1006,8 @@ namespace BelreRo.Networking
             }
             catch
             {
+                Status = Network_Status.None;
+                NetworkTime = 0;
             }
         }
 
@@ -1152,7 +1168,8 @@ namespace BelreRo.Networking
                                 else
                                 {
                                     Status = Network_Status.None;
-                                    _networkSession.Dispose();
+                                    if (_networkSession != null)
+                                        _networkSession.Dispose();
                                     
                                     NetworkTime = 0;
 
@@ -1322,7 +1339,10 @@ namespace BelreRo.Networking
                                         for (int i = 0; i < NumberOfScoresToSenderPerPacket; i++)
                                         {
 
-                                            if (Score._Type == Date_Type.Score)
+                                            // A score already held under its key is not added again; a deletion
+                                            // still is.
+                                            if (Score._Type == Date_Type.Score && (Score.Score.DeleteScore || !Levels.ContainsKey(Score.Level)
+                                                || !Levels[Score.Level].Scores.Exists(s => s.PrimaryKey == Score.Score.PrimaryKey)))
                                             {
                                                 DataReceived = new HighScoreLevel();
                                                 DataReceived.Date = DateTime.Now;
@@ -1332,7 +1352,7 @@ namespace BelreRo.Networking
                                                 DataReceived.PrimaryKey = Score.Score.PrimaryKey;
                                                 DataReceived.Score = Score.Score.Score;
                                                 DataReceived.Share = Score.Score.Share;
-                                                Scores_To_Add.Enqueue(DataReceived);
+                                                lock (Scores_To_Add) Scores_To_Add.Enqueue(DataReceived);
                                                 AmountofData++;
                                             }
 
