@@ -78,11 +78,10 @@ namespace BelreRo
                 // update because it then goes negative.
                 Rumble_Large_Time = time;
 
-                // SetVibration takes the left large motor second here, so the small amount goes to
-                // the left argument.
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                // SetVibration takes the left (large) motor first and the right (small) one second.
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
+                Rubmle_Large_Overidable = true;
             }
-            Rubmle_Large_Overidable = true;
         }
         /// <summary>
         /// Sets the rumble strenth of larger rumble (left)
@@ -98,10 +97,10 @@ namespace BelreRo
                 Rumble_Large_Amount = amount * RumbleStrenth;
                 Rumble_Large_Time = time;
 
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
+                // Passing false blocks further large rumble requests until this one expires.
+                Rubmle_Large_Overidable = Overridabe;
             }
-            // Passing false blocks further large rumble requests until this one expires.
-            Rubmle_Large_Overidable = Overridabe;
         }
         /// <summary>
         /// Does not reset the overridable flags, so a locked motor stays locked until its time
@@ -128,9 +127,9 @@ namespace BelreRo
             {
                 Rumble_Small_Amount = amount*RumbleStrenth;
                 Rumble_Small_Time = time;
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
+                Rubmle_Small_Overidable = true;
             }
-            Rubmle_Small_Overidable = true;
                     
         }
         /// <summary>
@@ -145,9 +144,9 @@ namespace BelreRo
             {
                 Rumble_Small_Amount = amount * RumbleStrenth;
                 Rumble_Small_Time = time;
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
+                Rubmle_Small_Overidable = Overridabe;
             }
-            Rubmle_Small_Overidable = Overridabe;
             
         }
         #endregion
@@ -300,7 +299,7 @@ namespace BelreRo
             if (Rumble_Large_Time < 0)
             {
                 Rumble_Large_Amount = 0;
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
 
                 Rubmle_Large_Overidable = true;
             }
@@ -308,7 +307,7 @@ namespace BelreRo
             if (Rumble_Small_Time < 0)
             {
                 Rumble_Small_Amount = 0;
-                GamePad.SetVibration(Controler, Rumble_Small_Amount, Rumble_Large_Amount);
+                GamePad.SetVibration(Controler, Rumble_Large_Amount, Rumble_Small_Amount);
 
                 Rubmle_Small_Overidable = true;
             }

@@ -124,7 +124,7 @@ namespace BelreRo
         public void Update(float dt)
         {
             // Each modifier updates before its end check, so a modifier can be removed in the same
-            // frame it reaches its duration.
+            // frame it reaches its duration, and the one after it still updates that frame.
             for (int a = 0; a < Modifyers.Count; a++)
             {
                 Modifyers[a].Update(dt);
@@ -138,6 +138,7 @@ namespace BelreRo
                         // is discarded before removal.
                         Modifyers[a].Compleate();
                         Modifyers.Remove(Modifyers[a]);
+                        a--;
                     }
                 }
             }
@@ -218,13 +219,13 @@ namespace BelreRo.Modifyers
                         LifeTime += dt;
                     }
                     break;
-                // With None, LifeTime wraps by Duration. For example, with Duration 2 and LifeTime
-                // 2.1, it becomes 0.1.
+                // With None, LifeTime stops at Duration, where the engine completes the modifier.
+                // For example, with Duration 2 and LifeTime 2.1, it becomes 2.
                 default:
                     LifeTime += dt;
                     if (Effect == ModifyerEffects.None && LifeTime > Duration)
                     {
-                        LifeTime -= Duration;
+                        LifeTime = Duration;
                     }
                     break;
             }

@@ -218,6 +218,7 @@ namespace BelreRo
             {
                 // Reverse restarts from the rightmost frame and Forward from the leftmost. Any
                 // other order leaves CurrentFrame untouched.
+                _Current_Frame_Druation = 0;
                 if (Procedure == AnimationOrder.Reverse) 
                     CurrentFrame = _NumberOfFrames - 1; 
                 if (Procedure == AnimationOrder.Forward) 
@@ -226,6 +227,7 @@ namespace BelreRo
                 // A resetting call always restarts playback. Use the overload with Start to reset
                 // while paused.
                 this.Animate = true;
+                this._Render_Rectangle.X = CurrentFrame * _Frame_Width;
             }
         }
 
@@ -260,6 +262,7 @@ namespace BelreRo
         { 
             this.CurrentFrame = TheFrame;
             this._Current_Frame_Druation = 0;
+            this._Render_Rectangle.X = CurrentFrame * _Frame_Width;
         }
 
         /// <summary>
@@ -358,7 +361,7 @@ namespace BelreRo
         {
             if (!Render_If_Paused && !Animate) return;
             
-            sb.Draw(_SpriteSheet, _Position, _Render_Rectangle, RenderCol, rotation, center, scale, effect, 0.0f);
+            sb.Draw(_SpriteSheet, _Position, _Render_Rectangle, RenderCol, rotation, center, scale, effect, Depth);
         }
         /// <summary>
         /// Renders animation on fixed position.
@@ -383,7 +386,7 @@ namespace BelreRo
         {
             if (!Render_If_Paused && !Animate) return;
             Update(dt);
-            sb.Draw(_SpriteSheet, _Position, _Render_Rectangle, RenderCol, rotation, center, scale, effect, 0.0f);
+            sb.Draw(_SpriteSheet, _Position, _Render_Rectangle, RenderCol, rotation, center, scale, effect, Depth);
         }
         /// <summary>
         /// Renders animation on specific position.
@@ -408,7 +411,7 @@ namespace BelreRo
         {
             if (!Render_If_Paused && !Animate) return;
             Update(dt);
-            sb.Draw(_SpriteSheet, Pos, _Render_Rectangle, RenderCol, rotation, center, scale, effect, 0.0f);
+            sb.Draw(_SpriteSheet, Pos, _Render_Rectangle, RenderCol, rotation, center, scale, effect, Depth);
         }
 
         /// <summary>
@@ -427,7 +430,7 @@ namespace BelreRo
         public void Draw(ref SpriteBatch sb, Vector2 Pos, Color RenderCol, float rotation, Vector2 center, float scale, SpriteEffects effect, float Depth)
         {
             if (!Render_If_Paused && !Animate) return;
-            sb.Draw(_SpriteSheet, Pos, _Render_Rectangle, RenderCol, rotation, center, scale, effect, 0.0f);
+            sb.Draw(_SpriteSheet, Pos, _Render_Rectangle, RenderCol, rotation, center, scale, effect, Depth);
         }
         /// <summary>
         /// Renders animation on last camera and position
@@ -450,7 +453,7 @@ namespace BelreRo
         public void Draw(ref SpriteBatch sb, Color RenderCol, float rotation, Vector2 center, float scale, SpriteEffects effect, float Depth, Vector2 Camera)
         {
             if (!Render_If_Paused && !Animate) return;
-            sb.Draw(_SpriteSheet, _Position - Camera, _Render_Rectangle, RenderCol,rotation,center,scale,effect,0.0f);
+            sb.Draw(_SpriteSheet, _Position - Camera, _Render_Rectangle, RenderCol,rotation,center,scale,effect,Depth);
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Robot_2.Tests
 {
-    /// <summary>Jobs 20 and 21: BelreRo's text animation, and the Quad collision nodes.</summary>
+    /// <summary>Jobs 20 and 21: BelreRo's text and texture animation, and the Quad collision nodes.</summary>
     public class EngineTests
     {
         [Fact]
@@ -32,13 +32,18 @@ namespace Robot_2.Tests
                 Assert.NotEqual(Color.White, text._Text_Animation[2].Colour);
                 Assert.Equal(Color.White, text._Text_Animation[1].Colour);
 
-                // Removing a finished modifier skips the next one that frame, so the last finish later.
-                for (int i = 0; i < 7; i++)
+                for (int i = 0; i < 5; i++)
                     engine.Update(100);
                 Assert.All(text._Text_Animation, u => Assert.Equal(0.5f, u._Rot));
                 Assert.All(text._Text_Animation, u => Assert.Equal(2f, u.Scale));
                 Assert.Equal(new Vector2(100, 50), text._Pos);
                 Assert.Equal(Color.Red, text._Text_Animation[2].Colour);
+
+                // One that frames do not divide ends too, on its end value.
+                engine.Add(new ModifyerScale(text, 3, 0, 1000, ModifyerEffects.None));
+                for (int i = 0; i < 70; i++)
+                    engine.Update(16);
+                Assert.All(text._Text_Animation, u => Assert.Equal(3f, u.Scale));
 
                 GraphicsDevice device = run.Game.GraphicsDevice;
                 using (RenderTarget2D target = new RenderTarget2D(device, 640, 360))
@@ -56,6 +61,61 @@ namespace Robot_2.Tests
                     Assert.Contains(pixels, p => p.R > 200 && p.G > 200 && p.B > 200);
                     Assert.Contains(pixels, p => p.A > 200 && p.R < 30 && p.G < 30);
                 }
+            }
+        }
+
+        [Fact]
+        public void Texture_animations_show_the_frame_they_are_set_to_at_the_depth_asked()
+        {
+            using (GameRun run = new GameRun())
+            {
+                GraphicsDevice device = run.Game.GraphicsDevice;
+                Texture2D sheet = new Texture2D(device, 3, 1);
+                sheet.SetData(new[] { Color.Red, Color.Lime, Color.Blue });
+                TextureAnimation animation = new TextureAnimation(sheet, 3, 100);
+                Action<SpriteBatch> plain = b => animation.Draw(ref b, Vector2.Zero, Color.White);
+
+                animation.Update(60);
+                animation.SetRenderProcedure(AnimationOrder.Reverse, true);
+                Assert.Equal(Color.Blue, Drawn(device, plain));
+                animation.Update(60);
+                Assert.Equal(2, animation.CurrentFrame);
+
+                animation.Pause();
+                animation.SetFrame(1);
+                Assert.Equal(Color.Lime, Drawn(device, plain));
+
+                // Drawn at depth 1, behind a sprite at 0.5, by every overload that takes a depth.
+                Texture2D white = new Texture2D(device, 1, 1);
+                white.SetData(new[] { Color.White });
+                Action<SpriteBatch>[] behind =
+                {
+                    b => animation.Draw(ref b, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1),
+                    b => animation.Draw(0, ref b, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1),
+                    b => animation.Draw(0, ref b, Vector2.Zero, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1),
+                    b => animation.Draw(ref b, Vector2.Zero, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1),
+                    b => animation.Draw(ref b, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 1, Vector2.Zero),
+                };
+                foreach (Action<SpriteBatch> draw in behind)
+                    Assert.Equal(Color.White, Drawn(device, b => { b.Draw(white, Vector2.Zero, null, Color.White, 0, Vector2.Zero, 1, SpriteEffects.None, 0.5f); draw(b); }));
+            }
+        }
+
+        /// <summary>The one pixel at the origin after the draw, sorted back to front.</summary>
+        static Color Drawn(GraphicsDevice device, Action<SpriteBatch> draw)
+        {
+            using (RenderTarget2D target = new RenderTarget2D(device, 1, 1))
+            using (SpriteBatch batch = new SpriteBatch(device))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Black);
+                batch.Begin(SpriteSortMode.BackToFront, null, SamplerState.PointClamp);
+                draw(batch);
+                batch.End();
+                device.SetRenderTarget(null);
+                Color[] pixel = new Color[1];
+                target.GetData(pixel);
+                return pixel[0];
             }
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -81,6 +82,48 @@ namespace Robot_2.Tests
         {
             Game.Dispose();
             Storage.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// An SDL virtual game controller of the test's own, attached once the game has started SDL:
+    /// the test moves its left stick and reads what its motors were last told.
+    /// </summary>
+    sealed class VirtualPad
+    {
+        [StructLayout(LayoutKind.Sequential)]
+        struct Description
+        {
+            public ushort Version, Type, Axes, Buttons, Hats, Vendor, Product, Padding;
+            public uint ButtonMask, AxisMask;
+            public IntPtr Name, UserData, Update, SetPlayerIndex, Rumble, RumbleTriggers, SetLED, SendEffect;
+        }
+
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+        delegate int RumbleMotors(IntPtr userData, ushort large, ushort small);
+
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickAttachVirtualEx(ref Description description);
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern IntPtr SDL_JoystickOpen(int index);
+        [DllImport("libSDL2-2.0.so.0")]
+        static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+
+        readonly RumbleMotors rumble;
+        readonly IntPtr joystick;
+        public ushort Large, Small;
+
+        public VirtualPad()
+        {
+            rumble = (data, large, small) => { Large = large; Small = small; return 0; };
+            Description description = new Description() { Version = 1, Type = 1, Axes = 6, Buttons = 15, Rumble = Marshal.GetFunctionPointerForDelegate(rumble) };
+            joystick = SDL_JoystickOpen(SDL_JoystickAttachVirtualEx(ref description));
+        }
+
+        /// <summary>SDL's left stick Y: -32768 is full up.</summary>
+        public void LeftStickY(short value)
+        {
+            SDL_JoystickSetVirtualAxis(joystick, 1, value);
         }
     }
 }

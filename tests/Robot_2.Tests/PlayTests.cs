@@ -360,22 +360,28 @@ namespace Robot_2.Tests
         [Fact]
         public void Rumble_is_scaled_by_the_force_feedback_option_and_times_out()
         {
-            using (GameRun run = new GameRun(pad: true))
+            using (GameRun run = new GameRun())
             {
+                VirtualPad pad = new VirtualPad();
                 run.Frames(70);
                 ProfileHandlerClass player = run.Game.PlayerOne;
                 player.RumbleStrenth = 0.5f;
                 player.SetLRumble(0.8f, 100);
                 player.SetLRumble(0.8f, 100);
                 Assert.Equal(0.4f, Field(player, "Rumble_Large_Amount"));
+                // The large motor is the pad's left, low-frequency one.
+                Assert.Equal((ushort)(65535 * 0.4f), pad.Large);
+                Assert.Equal(0, pad.Small);
 
                 player.SetSRumble(0.6f, 50, false);
                 player.SetSRumble(1f, 50);
                 Assert.Equal(0.3f, Field(player, "Rumble_Small_Amount"));
+                Assert.Equal((ushort)(65535 * 0.3f), pad.Small);
 
                 run.Frames(12);
                 Assert.Equal(0f, Field(player, "Rumble_Large_Amount"));
                 Assert.Equal(0f, Field(player, "Rumble_Small_Amount"));
+                Assert.Equal(0, pad.Large + pad.Small);
             }
         }
 

@@ -31,6 +31,14 @@ namespace Robot_2.Tests
                 Assert.Equal(2, handler.GotDevice);
                 Assert.True(handler.MainDevice.IsConnected);
 
+                // A device removed after the pick is asked for again.
+                Directory.Delete(folder.Path);
+                Update(handler, 1200);
+                Update(handler, 1250);
+                Update(handler, 1400);
+                Assert.Equal(2, handler.GotDevice);
+                Assert.True(handler.MainDevice.IsConnected);
+
                 handler.Clear();
                 Assert.Equal(0, handler.GotDevice);
                 Assert.Null(handler.MainDevice);
@@ -56,7 +64,6 @@ namespace Robot_2.Tests
                 Update(handler, 400);
                 Assert.Equal(1, handler.GotDevice);
 
-                handler.Clear();
                 handler.getdevice(PlayerIndex.One);
                 Update(handler, 600);
                 Update(handler, 800);

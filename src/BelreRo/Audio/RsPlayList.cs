@@ -21,7 +21,8 @@ namespace BelreRo.Audio
         /// </summary>
         private List<int> TrackList = new List<int>();
 
-        private int _Current_Song;
+        // -1 so the first sequential step starts on song 0, as a new list does.
+        private int _Current_Song = -1;
 
         public PlayOrder TrackOrder;
 

@@ -83,13 +83,12 @@ namespace BelreRo.Storage
             }
             else if (MainDevice != null && GotDevice == 2 && !MainDevice.IsConnected)
             {
-                // A device lost after a successful pick starts a new request. Setting
-                // GetDeviceRequest to false right after leaves the request off, so Update won't
-                // prompt again.
+                // A device lost after a successful pick starts a new request, so Update prompts
+                // again.
                 try
                 {
-                    getdevice(curindex);
                     GetDeviceRequest = false;
+                    getdevice(curindex);
                 }
                 catch { }
             }
@@ -106,6 +105,8 @@ namespace BelreRo.Storage
 
             MainDevice = device;
             SelectingDevice = false;
+            // The request is answered, so getdevice can make a new one.
+            GetDeviceRequest = false;
             if (MainDevice == null)
                 GotDevice = 1;
             else
