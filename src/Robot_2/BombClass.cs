@@ -18,7 +18,7 @@ namespace Robot_2
     {
         const int BombStartTime = 1000;//how long it take before it explodes
         float LifeTime;//how long it has been around
-        float flashtimer;//the amount to flash, its absolute value is used as the alpha. creats a flashing effect
+        float flashtimer;//the amount to flash, its absolute value over 100 is used as the alpha. creats a flashing effect
         public Vector2 pos;//the position of the bimb
         public bool alive = true;//if its alive, if not its remvoed from the bomblist
 
@@ -73,11 +73,11 @@ namespace Robot_2
                 }
 
                 // Tiles are 50 pixels square. The loop covers the 3x3 block around the bomb's
-                // tile, so a bomb on the outer row or column indexes outside the array.
+                // tile, cut at the grid's edges.
                 Point K = new Point((int)(this.pos.X / 50), (int)(this.pos.Y / 50));//get the tile posistion of the bomb
-                for (int x = K.X - 1; x < K.X + 2; x++)//scan around the bimb
+                for (int x = Math.Max(K.X - 1, 0); x < Math.Min(K.X + 2, TileClass.HorTiles); x++)//scan around the bimb
                 {
-                    for (int y = K.Y - 1; y < K.Y + 2; y++)
+                    for (int y = Math.Max(K.Y - 1, 0); y < Math.Min(K.Y + 2, TileClass.VerTiles); y++)
                     {
                         if (tiles[x, y].Enabled)
                         {//if there is a title
@@ -121,8 +121,8 @@ namespace Robot_2
         public void Draw(ref SpriteBatch sb, ref Texture2D sprite, ref Vector2 cam)
         {
             // Draws at a 40 pixel X offset, shifted by the camera into screen space, with alpha
-            // set by the flash timer.
-            sb.Draw(sprite, this.pos + new Vector2(40, 0) - cam, null, Color.White * Math.Abs(this.flashtimer), 0, new Vector2(sprite.Width / 2f, sprite.Height / 2f), 1.0f, SpriteEffects.None, 0);
+            // set by the flash timer, 0 to 1.
+            sb.Draw(sprite, this.pos + new Vector2(40, 0) - cam, null, Color.White * (Math.Abs(this.flashtimer) / 100), 0, new Vector2(sprite.Width / 2f, sprite.Height / 2f), 1.0f, SpriteEffects.None, 0);
         }
     }
 }

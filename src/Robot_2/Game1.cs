@@ -609,12 +609,12 @@ namespace Robot_2
             {
                 if (GameUpgades[i].Pos.Y > Editor_Start.Y)
                 {
-                    if (GameUpgades[i].type == 0)
+                    if (GameUpgades[i].type == 1)
                     {
                         Player.MaxEnergy += 5;
                         Player.Energy = Player.MaxEnergy;
                     }
-                    else if (GameUpgades[i].type == 1)
+                    else if (GameUpgades[i].type == 0)
                     {
                         Player.MaxHelth += 10;
                         Player.Helth = Player.MaxHelth;
@@ -1718,7 +1718,8 @@ namespace Robot_2
                     {
                         if (PraticeStartPos.Y < TileClass.VerTiles - 1)
                         {
-                            if (Kb.IsKeyDown(Keys.LeftShift))
+                            // Shift moves ten rows only where ten rows stay inside the tower.
+                            if (Kb.IsKeyDown(Keys.LeftShift) && PraticeStartPos.Y + 10 < TileClass.VerTiles)
                             {
                                 PraticeStartPos.Y += 9;
                             }
@@ -1743,7 +1744,8 @@ namespace Robot_2
                             // pixels, so it is divided by 50 for tile rows.
                             if (PraticeStartPos.Y > PersonalBest / 50)
                             {
-                                if (Kb.IsKeyDown(Keys.LeftShift))
+                                // As with S, ten rows only where they stay inside the tower.
+                                if (Kb.IsKeyDown(Keys.LeftShift) && PraticeStartPos.Y - 10 >= 0)
                                 {
                                     PraticeStartPos.Y -= 9;
                                 }
@@ -1765,7 +1767,8 @@ namespace Robot_2
                             PraticeStartPos.Y = 748;
                     }
 
-                    if (Pad.ThumbSticks.Left.Y > 0.2f)
+                    // The stick, like W, stops at the personal best.
+                    if (Pad.ThumbSticks.Left.Y > 0.2f && PraticeStartPos.Y > PersonalBest / 50)
                     {
                         PraticeStartPos.Y -= Pad.ThumbSticks.Left.Y;
 
@@ -1821,12 +1824,12 @@ namespace Robot_2
                         {
                             if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * 50)
                             {
-                                if (GameUpgades[i].type == 0)
+                                if (GameUpgades[i].type == 1)
                                 {
                                     Player.MaxEnergy += 5;
                                     Player.Energy = Player.MaxEnergy;
                                 }
-                                else if (GameUpgades[i].type == 1)
+                                else if (GameUpgades[i].type == 0)
                                 {
                                     Player.MaxHelth += 10;
                                     Player.Helth = Player.MaxHelth;
@@ -2483,12 +2486,12 @@ namespace Robot_2
                             {
                                 if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * 50)
                                 {
-                                    if (GameUpgades[i].type == 0)
+                                    if (GameUpgades[i].type == 1)
                                     {
                                         Player.MaxEnergy += 5;
                                         Player.Energy = Player.MaxEnergy;
                                     }
-                                    else if (GameUpgades[i].type == 1)
+                                    else if (GameUpgades[i].type == 0)
                                     {
                                         Player.MaxHelth += 10;
                                         Player.Helth = Player.MaxHelth;

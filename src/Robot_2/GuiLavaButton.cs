@@ -170,9 +170,8 @@ namespace Robot_2
             // The overlay is anchored at MinHeight+20. Its offset is the bubble-to-anchor distance
             // turned by the sway angle, so its X follows the bubble's tilt.
             Vector2 Pos = Vector2.Transform(new Vector2(0, MathHelper.Distance(Height, MinHeight + 20)), Matrix.CreateRotationZ(Rotation));//get the rotated position for the second part of the lava drop
-            // This uses the bubble's Center as origin, not OverLayCenter, so the overlay lines up
-            // against the bubble sprite's size.
-            sb.Draw(this.OverLay, new Vector2(this.XPos + Pos.X, MinHeight + 20), null, Color.White, Rotation, this.Center, 1.0f, SpriteEffects.None, 0);//draws the second part of the lava drop
+            // The overlay turns about its own centre.
+            sb.Draw(this.OverLay, new Vector2(this.XPos + Pos.X, MinHeight + 20), null, Color.White, Rotation, this.OverLayCenter, 1.0f, SpriteEffects.None, 0);//draws the second part of the lava drop
         }
     }
 }

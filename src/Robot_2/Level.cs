@@ -301,10 +301,7 @@ namespace Robot_2
             }
 
             // draw extra stuff
-            for (int i = 0; i < LBoxs.Count; i++)
-            {
-                TrackAnimation.Draw(ref sb, new Vector2(0, WireLayer * (WireBackGroundPos.Y - Camera.Y) - 300), Color.White);
-            }
+            TrackAnimation.Draw(ref sb, new Vector2(0, WireLayer * (WireBackGroundPos.Y - Camera.Y) - 300), Color.White);
             TrackAnimation.Draw(ref sb, new Vector2(0, WireLayer * (WireBackGroundPos.Y - Camera.Y) + 980), Color.White);
 
             for (int i = 0; i < LBoxs.Count; i++)
@@ -454,7 +451,8 @@ namespace Robot_2
 
         public void Load(ref TileClass[,] tiles, Texture2D[] tilestex, ref List<ObjectClass> gameobjects, Microsoft.Xna.Framework.Content.ContentManager content, Game1 parent)
         {
-            Stream file = File.OpenRead(Path.Combine(content.RootDirectory, "Level.lvl"));
+            // Closed at the end, or on the way out when the file cannot be read or applied.
+            using Stream file = File.OpenRead(Path.Combine(content.RootDirectory, "Level.lvl"));
             XmlSerializer formater = new XmlSerializer(typeof(FileStruct));
             _Data = (FileStruct)formater.Deserialize(file);
             _Data.Load(ref tiles, ref gameobjects, content, parent);

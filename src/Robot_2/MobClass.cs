@@ -490,7 +490,7 @@ namespace Robot_2
 			else
 			{
 
-				Queue<int> RemoveQueue = new Queue<int>();
+				Stack<int> RemoveQueue = new Stack<int>();
 
 				for (int i = 0; i < Bombs.Count; i++)
 				{
@@ -499,18 +499,17 @@ namespace Robot_2
 					Bombs[i].Update(ref dt, ref tiles, this, ref parent.GameTurrets,this);
 					if (!Bombs[i].alive)
 					{
-						RemoveQueue.Enqueue(i);
+						RemoveQueue.Push(i);
 
 					}
 
 				}
 
-				// Indices are dequeued in ascending order, so after the first RemoveAt each later
-				// index points one element too far; this holds only while at most one bomb expires
-				// per frame.
+				// Indices come off the stack in descending order, so each RemoveAt leaves the lower
+				// indices still to come in place, however many bombs expire in one frame.
 				while (RemoveQueue.Count > 0)
 				{
-					int index = RemoveQueue.Dequeue();
+					int index = RemoveQueue.Pop();
 
 					for (int u = 0; u < parent.GameObjects.Count; u++)
 					{
@@ -650,9 +649,8 @@ namespace Robot_2
 				if (hperc < 0.5f)
 				{
 					_lasttirggerperiod += dt;
-					// This period is always negative when health is below half. Every frame then
-					// exceeds it, so smoke is triggered once per frame.
-					_minimumtriggerperiod = (100 * hperc) - 100;
+					// The period shrinks with health: 50 ms at half health, every frame near none.
+					_minimumtriggerperiod = 100 * hperc;
 
 					if (_lasttirggerperiod > _minimumtriggerperiod)
 					{
@@ -696,12 +694,14 @@ namespace Robot_2
 				{
 					Brk = false;
 					// Column -1 lies off the left edge; instead of indexing it, the player is
-					// nudged 1 pixel right.
+					// nudged 1 pixel right. The other cells off the grid are skipped.
 					if (X == -1)
 					{
 						Pos.X += 1;
 						Brk = true;
 					}
+					else if (X >= TileClass.HorTiles || Y < 0 || Y >= TileClass.VerTiles)
+						Brk = true;
 
 					if (!Brk)
 					{
@@ -820,7 +820,7 @@ namespace Robot_2
 										if ((!ptest.Intersects(TileRec)) && X > 0)
 										{
 
-											if ((tiles[X - 1, Y].Type != 0) || (!tiles[X - 1, Y].Enabled))
+											if ((tiles[X - 1, Y].Type == 0) || (!tiles[X - 1, Y].Enabled))
 											{
 												Pos.X -= 5;
 												PosVelY.X -= 5;
@@ -833,7 +833,7 @@ namespace Robot_2
 											ptest.X += 10;
 											if ((!ptest.Intersects(TileRec)) && X < TileClass.HorTiles - 1)
 											{
-												if ((tiles[X + 1, Y].Type != 0) || (!tiles[X + 1, Y].Enabled))
+												if ((tiles[X + 1, Y].Type == 0) || (!tiles[X + 1, Y].Enabled))
 												{
 													Pos.X += 5;
 													PosVelY.X += 5;
@@ -1097,20 +1097,20 @@ namespace Robot_2
 				{
 					sb.Draw(SpriteWheel, Pos + offset - cam + new Vector2(60, 20), null, Color.White, angle, new Vector2(40 / 2, 40 / 2), 1, SpriteEffects.None, 0);
 					if (!Ground)
-						SmallFlameSprite.Draw(ref sb, Pos - cam + new Vector2(6, 2), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
+						SmallFlameSprite.Draw(ref sb, Pos + offset - cam + new Vector2(6, 2), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 0f);
 				}
 				else
 				{
 					sb.Draw(SpriteWheel, Pos + offset - cam + new Vector2(60, 20), null, Color.White, angle, new Vector2(40 / 2, 40 / 2), 1, SpriteEffects.FlipHorizontally, 0);
 					if (!Ground)
-						SmallFlameSprite.Draw(ref sb, Pos - cam + new Vector2(80, 2), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.FlipHorizontally, 0f);
+						SmallFlameSprite.Draw(ref sb, Pos + offset - cam + new Vector2(80, 2), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.FlipHorizontally, 0f);
 				}
 
 				FlameSprite.Draw(ref sb, Pos - cam + offset, Color.White);
 
 				if (parent.SlowDownTimeRemaining > 0)
 				{
-					sb.Draw(StopWatch, Pos - cam + new Vector2(65, -15), null, Color.White, 0f, new Vector2(13, 15), parent.SlowDownTimeRemaining / 4000, SpriteEffects.None, 0f);
+					sb.Draw(StopWatch, Pos + offset - cam + new Vector2(65, -15), null, Color.White, 0f, new Vector2(13, 15), parent.SlowDownTimeRemaining / 4000, SpriteEffects.None, 0f);
 				}
 			} // else dead
 

@@ -116,10 +116,10 @@ namespace Robot_2
                 Parent.Parent.GraphicsDevice.DepthStencilState = DepthStencilState.None;
                 //Effect Handling
                 basicEffect.World = WorldMatrix;
-                // The effect uses the global view and projection, not the local matrices computed
-                // above, because the vertices were already transformed by hand.
-                basicEffect.View = Parent.Parent.GlobalViewMatrix;
-                basicEffect.Projection = Parent.Parent.GlobalProjectionMatrix;
+                // The vertices were already transformed by hand into clip space, so the effect
+                // adds no view or projection of its own.
+                basicEffect.View = Matrix.Identity;
+                basicEffect.Projection = Matrix.Identity;
             }
 
 

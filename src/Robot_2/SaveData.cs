@@ -87,11 +87,12 @@ namespace Robot_2
 		{
 			try
 			{
-				StorageContainer container = Device.EndOpenContainer(result);
+				// Both are closed on the way out as well, when the profile cannot be read.
+				using StorageContainer container = Device.EndOpenContainer(result);
 
 				if (container.FileExists(filename))
 				{
-					Stream stream = container.OpenFile(filename, FileMode.Open);
+					using Stream stream = container.OpenFile(filename, FileMode.Open);
 					XmlSerializer ser = new XmlSerializer(typeof(ProfileData));
 
 					Data = (ProfileData)ser.Deserialize(stream);
@@ -141,6 +142,8 @@ namespace Robot_2
 			}
 			catch
 			{
+				// As when the load itself fails, the leaderboard may then save.
+				Parent.LeaderBoard.AllowSavingLoading = true;
 			}
 		}
 	}

@@ -214,12 +214,11 @@ namespace Robot_2
                                 Parnet.PlayerOne.SetLRumble(0.5f, 100);
                             }
                             // The 3x3 neighbourhood includes this tile. It is read as
-                            // tiles[x-1..x+1, y-1..y+1], so a bomb on the grid edge indexes out of
-                            // range. Neighbouring bombs are armed with their own 40 ms delay, and
-                            // ice is removed.
-                            for (int Tx = x - 1; Tx < x + 2; Tx++)
+                            // tiles[x-1..x+1, y-1..y+1], cut at the grid's edges. Neighbouring bombs
+                            // are armed with their own 40 ms delay, and ice is removed.
+                            for (int Tx = Math.Max(x - 1, 0); Tx < Math.Min(x + 2, HorTiles); Tx++)
                             {
-                                for (int Ty = y - 1; Ty < y + 2; Ty++)
+                                for (int Ty = Math.Max(y - 1, 0); Ty < Math.Min(y + 2, VerTiles); Ty++)
                                 {
                                     if (tiles[Tx, Ty].Type == 8)
                                     {

@@ -72,9 +72,9 @@ namespace Robot_2
 				}
 			}
 
-			// Indices are removed in ascending order, so each removal shifts later entries down
-			// before their queued index is used.
-			Queue<int> RemoveThese = new Queue<int>();
+			// Indices are removed in descending order, so each removal leaves the lower indices
+			// still to come in place.
+			Stack<int> RemoveThese = new Stack<int>();
 			for (int i = 0; i < Bullets.Count; i++)
 			{
 				Bullets[i].Update(ref dt, ref Parent);
@@ -83,12 +83,12 @@ namespace Robot_2
 					WaterHitAniamtion.Add(new WaterHitAniamtionClass(
 						new TextureAnimation(WaterHitTexture, 4, 80),
 						Bullets[i].Pos));
-					RemoveThese.Enqueue(i);
+					RemoveThese.Push(i);
 				}
 			}
 			while (RemoveThese.Count > 0)
 			{
-				Bullets.RemoveAt(RemoveThese.Dequeue());
+				Bullets.RemoveAt(RemoveThese.Pop());
 			}
 
 			for (int i = 0; i < WaterHitAniamtion.Count; i++)

@@ -98,6 +98,15 @@ namespace Robot_2.Tests
 
                 game.ProfileSaveLoad.Load(game.StorageDeviceHandler.MainDevice, "b.sav");
                 Assert.Equal(4, game.Menu.NumberOfStagesAvaiblile);
+
+                // A profile that cannot be read is closed again, so it can be saved over.
+                File.WriteAllText(Path.Combine(run.Storage.Path, "profile", "bad.sav"), "not a profile");
+                game.ProfileSaveLoad.Load(game.StorageDeviceHandler.MainDevice, "bad.sav");
+                game.Attempts = 9;
+                game.ProfileSaveLoad.Save(game.StorageDeviceHandler.MainDevice, "bad.sav");
+                game.Attempts = 0;
+                game.ProfileSaveLoad.Load(game.StorageDeviceHandler.MainDevice, "bad.sav");
+                Assert.Equal(9, game.Attempts);
             }
         }
 

@@ -52,6 +52,14 @@ namespace Robot_2.Tests
                 run.Frames(10);
                 Assert.True(game.Player.Helth < health - 9);
                 Assert.True(game.Lava.Height < game.Player.Pos.Y + 20);
+
+                // With the wall cut away, the robot can stand in the last column.
+                for (int y = 990; y < 996; y++)
+                    game.Tiles[TileClass.HorTiles - 1, y].Enabled = false;
+                game.Player.Pos = new Vector2((TileClass.HorTiles - 1) * 50 + 5, 996 * 50 - 40);
+                game.Player.Vel = Vector2.Zero;
+                run.Frames(5);
+                Assert.Equal(996 * 50 - 40, game.Player.Pos.Y);
             }
         }
 
@@ -86,6 +94,7 @@ namespace Robot_2.Tests
                 run.StartClimb();
                 TileClass[,] tiles = game.Tiles;
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 2 }, new[] { tiles[5, 994].Type, tiles[9, 992].Type, tiles[13, 990].Type, tiles[17, 988].Type, tiles[13, 986].Type, tiles[9, 984].Type, tiles[5, 982].Type });
+                tiles[0, 995].LoadTexture(8, game.TileTextures);
 
                 // Landing on type 3 starts it crumbling; it is gone once its animation ends.
                 Land(run, 13, 990);
@@ -114,10 +123,11 @@ namespace Robot_2.Tests
                 run.Frames(250);
                 Assert.Equal(tiles[13, 986].Sprite.CurrentFrame != 3, tiles[13, 986].Enabled);
 
-                // Bomb tiles blow up once the lava is over them.
+                // Bomb tiles blow up once the lava is over them, also one in the edge column.
                 game.Lava.Height = 995 * 50;
                 run.Frames(10);
                 Assert.False(tiles[19, 995].Enabled);
+                Assert.False(tiles[0, 995].Enabled);
             }
         }
 
@@ -147,6 +157,15 @@ namespace Robot_2.Tests
                 }
                 Assert.True(game.Player.Helth <= health - 40);
                 Assert.True(game.Player.frozentimer > 0);
+
+                // Two shots that end in the same update, in the wall, are both taken away.
+                System.Collections.IList shots = (System.Collections.IList)typeof(TurretClass).GetField("Bullets", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(turret);
+                shots.Clear();
+                shots.Add(new WaterBullet(new Vector2(10, turret.Pos.Y)));
+                shots.Add(new WaterBullet(new Vector2(10, turret.Pos.Y)));
+                game.Camera.Y = turret.Pos.Y - 300;
+                run.Frames(1);
+                Assert.Empty(shots);
 
                 game.Player.frozentimer = 0;
                 game.Player.Pos = new Vector2(520, 37260);
@@ -230,9 +249,10 @@ namespace Robot_2.Tests
         [Fact]
         public void Practice_opens_after_a_game_over_moves_the_start_and_plays_from_it()
         {
-            using (GameRun run = new GameRun(pad: true))
+            using (GameRun run = new GameRun())
             {
                 Game1 game = run.Game;
+                VirtualPad pad = new VirtualPad();
                 run.StartClimb();
                 game.PersonalBest = 40000;
                 game.Player.Helth = -1;
@@ -250,10 +270,29 @@ namespace Robot_2.Tests
                 Assert.Equal(start + new Vector2(2, -11), game.PraticeStartPos);
                 run.Press(Keys.S);
                 Assert.Equal(start + new Vector2(2, -10), game.PraticeStartPos);
+                // Shift moves ten rows, but not past the bottom row.
+                run.Press(Keys.LeftShift, Keys.S);
+                run.Press(Keys.LeftShift, Keys.S);
+                Assert.Equal(start.Y + 1, game.PraticeStartPos.Y);
+                run.Press(Keys.LeftShift, Keys.W);
+                run.Press(Keys.W);
+                Assert.Equal(start + new Vector2(2, -10), game.PraticeStartPos);
 
+                // The stick, like W, stops at the personal best.
+                game.PersonalBest = (start.Y - 15) * 50;
+                pad.LeftStickY(-32768);
+                run.Frames(20);
+                pad.LeftStickY(0);
+                run.Frames(1);
+                Assert.InRange(game.PraticeStartPos.Y, start.Y - 16, start.Y - 15);
+
+                // Only the health pack below the start is left: it gives health, not energy.
+                game.GameUpgades.RemoveAll(u => u.type == 1);
                 run.Press(Keys.T);
                 Assert.False(game.PraticeModeEditor);
                 Assert.Equal(game.PraticeStartPos * 50 + new Vector2(0, 10), game.Player.Pos);
+                Assert.Equal(110, game.Player.MaxHelth);
+                Assert.Equal(0, game.Player.MaxEnergy);
 
                 run.Frames(130);
                 game.Player.Helth = -1;
