@@ -83,8 +83,8 @@ namespace BelreRo.Storage
             }
             else if (MainDevice != null && GotDevice == 2 && !MainDevice.IsConnected)
             {
-                // A device lost after a successful pick starts a new request, so Update prompts
-                // again.
+                // A device lost after a successful pick clears the answered request and starts a
+                // new one, so Update prompts again.
                 try
                 {
                     GetDeviceRequest = false;
@@ -105,10 +105,12 @@ namespace BelreRo.Storage
 
             MainDevice = device;
             SelectingDevice = false;
-            // The request is answered, so getdevice can make a new one.
-            GetDeviceRequest = false;
             if (MainDevice == null)
+            {
                 GotDevice = 1;
+                // A cancelled request is over, so getdevice can ask again.
+                GetDeviceRequest = false;
+            }
             else
                 GotDevice = 2;
 
