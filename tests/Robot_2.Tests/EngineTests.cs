@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Robot_2.Tests
 {
-    /// <summary>Jobs 20 and 21: BelreRo's text and texture animation, and the Quad collision nodes.</summary>
+    /// <summary>BelreRo's text and texture animation, and the Quad collision nodes.</summary>
     public class EngineTests
     {
         [Fact]

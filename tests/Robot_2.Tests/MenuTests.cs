@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Robot_2.Tests
 {
-    /// <summary>Jobs 1 to 8: the start, the claim and the menus, through the real Game1.</summary>
+    /// <summary>The start, the claim and the menus, through the real Game1.</summary>
     public class MenuTests
     {
         [Fact]

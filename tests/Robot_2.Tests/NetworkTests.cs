@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Robot_2.Tests
 {
-    /// <summary>Job 16: scores shared between boards over a network session.</summary>
+    /// <summary>Scores shared between boards over a network session.</summary>
     public class NetworkTests
     {
         static ScoreBoard Board(PlayerIndex player)

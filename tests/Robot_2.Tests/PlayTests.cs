@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Robot_2.Tests
 {
-    /// <summary>Jobs 9 to 14 and 17 to 19: the climb and what it rests on, through the real Game1.</summary>
+    /// <summary>The climb and what it rests on, through the real Game1.</summary>
     public class PlayTests
     {
         [Fact]
