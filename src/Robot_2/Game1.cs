@@ -989,7 +989,7 @@ namespace Robot_2
                 {
                     if (!GameUpgades[i].used)
                     {
-                        gameBatch.Draw(UpgradeTexutre[(int)GameUpgades[i].type], GameUpgades[i].Pos + GridOffset + new Vector2(6, 12) - Camera, Color.White);
+                        gameBatch.Draw(UpgradeTexutre[GameUpgades[i].type], GameUpgades[i].Pos + GridOffset + new Vector2(6, 12) - Camera, Color.White);
                     }
                 }
 
@@ -1042,7 +1042,7 @@ namespace Robot_2
                 {
                     if (!GameUpgades[i].used)
                     {
-                        gameBatch.Draw(UpgradeTexutre[(int)GameUpgades[i].type], GameUpgades[i].Pos + GridOffset + new Vector2(6, 12) - Camera, Color.White);
+                        gameBatch.Draw(UpgradeTexutre[GameUpgades[i].type], GameUpgades[i].Pos + GridOffset + new Vector2(6, 12) - Camera, Color.White);
                     }
                 }
                 gameBatch.End();
@@ -2388,9 +2388,9 @@ namespace Robot_2
                             if (Gamer.SignedInGamers[PlayerOne.Controler] != null)
                             {
                                 if (Gamer.SignedInGamers[PlayerOne.Controler].IsSignedInToLive)
-                                    LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag.ToString(), (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1");
+                                    LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag, (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1");
                                 else
-                                    LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag.ToString(), (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1", false);
+                                    LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag, (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1", false);
                             }
                             else
                             {
@@ -2636,9 +2636,9 @@ namespace Robot_2
                                 if (Gamer.SignedInGamers[PlayerOne.Controler] != null)
                                 {
                                     if (Gamer.SignedInGamers[PlayerOne.Controler].IsSignedInToLive)
-                                        LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag.ToString(), (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1");
+                                        LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag, (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1");
                                     else
-                                        LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag.ToString(), (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1", false);
+                                        LeaderBoard.Add_Score(Gamer.SignedInGamers[PlayerOne.Controler].Gamertag, (49760 - (int)CurrentHighestPoint) + CurrentScore, "lvl1", false);
                                 }
                                 else
                                 {

@@ -695,11 +695,11 @@ namespace Robot_2
                 // The lava strips are offset by 25 pixels each. The middle strip is drawn after
                 // the buttons and shifted by 64 pixels, so the buttons appear to sit inside the
                 // lava.
-                LavaSprite2.Draw(ref sb, new Vector2((float)a * 128, 550), Color.White);
+                LavaSprite2.Draw(ref sb, new Vector2(a * 128, 550), Color.White);
             }
             for (int a = 0; a < 10; a++)
             {
-                LavaSprite.Draw(ref sb, new Vector2((float)a * 128, 575), Color.White);
+                LavaSprite.Draw(ref sb, new Vector2(a * 128, 575), Color.White);
             }
 
             if (SplashScreen == false)
@@ -711,7 +711,7 @@ namespace Robot_2
             }
             for (int a = 0; a < 11; a++)
             {
-                LavaSprite2.Draw(ref sb, new Vector2(-64 + (float)a * 128, 600), Color.White);
+                LavaSprite2.Draw(ref sb, new Vector2(-64 + a * 128, 600), Color.White);
             }
             sb.Draw(Parent.Lava.Below, new Rectangle(0, 664, 1280, 556), Color.White);
 

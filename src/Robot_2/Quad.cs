@@ -187,7 +187,7 @@ namespace Robot_2
                 // The Z scale follows the cosine of the spin position, so it runs between -1 and
                 // 1. At 0 the coin is seen edge-on, and negative values show the mirrored side. A
                 // larger CoinSpinPos step per frame spins it faster.
-                Mapeffect.Parameters["xCoinZScale"].SetValue((float)Math.Cos((float)CoinSpinPos / (1000 / 13.33253433f)));
+                Mapeffect.Parameters["xCoinZScale"].SetValue((float)Math.Cos(CoinSpinPos / (1000 / 13.33253433f)));
                 if (Parent.EffectivelyActive)
                 {
                     // Frames are 32 pixels wide on a 512-wide sheet, so CoinState picks the

@@ -23,7 +23,7 @@ namespace Robot_2
         public FireBallClass(Vector2 armpos)
         {
             // Spawns within 150 px either side of the given X and 650 px below the given Y.
-            Pos = new Vector2((float)Gloables.RandomNumber.Next((int)armpos.X - 150, (int)armpos.X + 150), armpos.Y + 650);
+            Pos = new Vector2(Gloables.RandomNumber.Next((int)armpos.X - 150, (int)armpos.X + 150), armpos.Y + 650);
             // A negative Y velocity is upward, 4 to 6 px per 60 Hz frame, since Next's upper bound
             // is exclusive.
             Vel = new Vector2(0, -Gloables.RandomNumber.Next(4, 7));

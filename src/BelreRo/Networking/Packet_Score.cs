@@ -49,11 +49,11 @@ namespace BelreRo.Networking
                 {
                     Pw.Write(Type);
                     Pw.Write("");
-                    Pw.Write((int)0);
-                    Pw.Write((bool)false);
+                    Pw.Write(0);
+                    Pw.Write(false);
                     Pw.Write("");
                     Pw.Write("");
-                    Pw.Write((int)0);
+                    Pw.Write(0);
                     Start = Pw.BaseStream.Position;
                 }
                 //If input we write stuff out
@@ -107,7 +107,7 @@ namespace BelreRo.Networking
                 }
                 // End and Object records carry no fields on this side, so reading stops after the
                 // type.
-                if (Type == (int)3 /*End of Date*/)
+                if (Type == 3 /*End of Date*/)
                 {
                     //That You are Done Reading Site EXIT
                     return;
