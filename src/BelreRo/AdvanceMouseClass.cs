@@ -11,7 +11,7 @@ namespace BelreRo
     /// </summary>
     public class AdvanceMouseClass
     {
-        #region Mouse agency classes
+        #region Mouse variables
         public Vector2 Screen_Pos;
         public Vector2 Editor_Pos;
         public Texture2D Cursor;

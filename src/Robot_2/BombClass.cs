@@ -64,11 +64,11 @@ namespace Robot_2
                 {//for each turret
                     Tdist = Vector2.DistanceSquared(this.pos, turrets[i].Pos + new Vector2(20f, 25));//get the dist from the bimb to the turret
                     // 7000 is a squared distance, so the radius is about 84 pixels. Each turret in
-                    // range adds BombStartTime, 1000, to the score, even one already switched off.
+                    // range adds 1000 to the score, even one already switched off.
                     if (Tdist < 7000)
                     {//if its close then disble the turret and add to the score to what ever made it
                         turrets[i].Actiavated = false;
-                        parent.parent.CurrentScore += BombStartTime;
+                        parent.parent.CurrentScore += 1000;
                     }
                 }
 

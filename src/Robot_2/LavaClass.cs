@@ -25,7 +25,7 @@ namespace Robot_2
         public float Height = TileClass.TileSize * TileClass.VerTiles;
         public float speed = 33;
         public float SpeedModifyer = 1;
-        public float PixelsPerSecond;
+        public float PixelsThisUpdate;
         public SoundEffectInstance LavaSound;
         public LavaClass(ContentManager Content)
         {
@@ -53,12 +53,12 @@ namespace Robot_2
             // Inside this height band the divisor is halved, so the lava climbs twice as fast
             // there. With dt 16.666 and speed 10 it moves 3.33 pixels instead of 1.67.
             if (Height > (TileClass.TileSize * TileClass.VerTiles) - 8100 && Height < (TileClass.TileSize * TileClass.VerTiles) - 6000)
-                PixelsPerSecond = dt / (speed/2);
+                PixelsThisUpdate = dt / (speed/2);
             else
-                PixelsPerSecond = dt / speed;
-            // Subtracting moves the surface up the screen. The arm reads PixelsPerSecond
+                PixelsThisUpdate = dt / speed;
+            // Subtracting moves the surface up the screen. The arm reads PixelsThisUpdate
             // afterwards to rise at the same rate, so it must be set before Height changes.
-            Height -= PixelsPerSecond;
+            Height -= PixelsThisUpdate;
             Sprite.Update(dt);
             ReversSprite.Update(dt);
             // Restarts the looped sound after anything stopped or paused it; checked every update

@@ -490,7 +490,7 @@ namespace Robot_2
 			else
 			{
 
-				Stack<int> RemoveQueue = new Stack<int>();
+				Stack<int> RemoveThese = new Stack<int>();
 
 				for (int i = 0; i < Bombs.Count; i++)
 				{
@@ -499,7 +499,7 @@ namespace Robot_2
 					Bombs[i].Update(ref dt, ref tiles, this, ref parent.GameTurrets,this);
 					if (!Bombs[i].alive)
 					{
-						RemoveQueue.Push(i);
+						RemoveThese.Push(i);
 
 					}
 
@@ -507,9 +507,9 @@ namespace Robot_2
 
 				// Indices come off the stack in descending order, so each RemoveAt leaves the lower
 				// indices still to come in place, however many bombs expire in one frame.
-				while (RemoveQueue.Count > 0)
+				while (RemoveThese.Count > 0)
 				{
-					int index = RemoveQueue.Pop();
+					int index = RemoveThese.Pop();
 
 					for (int u = 0; u < parent.GameObjects.Count; u++)
 					{

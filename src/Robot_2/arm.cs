@@ -96,7 +96,7 @@ namespace Robot_2
             parent.GameMusic.ChangePlayList("rapid");
         }
         Vector2 playeroffset;
-        float timer2;
+        float TimeSinceLastRandomFire;
         public void Update(ref Vector2 playerpos, ref float dt, ref Vector2 cam, ref float lavaheight, float normaldt)
         {
             if (!GotPlayer)
@@ -185,25 +185,25 @@ namespace Robot_2
                 // lava speed, so the lava gains on it.
                 if (playerpos.Y + 150 < lavaheight)
                 {
-                    Pos.Y = Pos.Y - parent.Lava.PixelsPerSecond * 0.97f;
-                    playerpos.Y = playerpos.Y - parent.Lava.PixelsPerSecond * 0.97f;
+                    Pos.Y = Pos.Y - parent.Lava.PixelsThisUpdate * 0.97f;
+                    playerpos.Y = playerpos.Y - parent.Lava.PixelsThisUpdate * 0.97f;
                 }
                 else
                 {
-                    Pos.Y = Pos.Y - parent.Lava.PixelsPerSecond;
-                    playerpos.Y = playerpos.Y - parent.Lava.PixelsPerSecond;
+                    Pos.Y = Pos.Y - parent.Lava.PixelsThisUpdate;
+                    playerpos.Y = playerpos.Y - parent.Lava.PixelsThisUpdate;
                 }
                 if (parent.InGameMenu == false)
                 {
                     // Two spawn timers: a random-X ball about every 1453 ms of unscaled time, and
                     // one under the arm every 2900 ms of scaled dt.
-                    timer2 = timer2 + normaldt;
-                    if (timer2 > 1453f)
+                    TimeSinceLastRandomFire = TimeSinceLastRandomFire + normaldt;
+                    if (TimeSinceLastRandomFire > 1453f)
                     {
                         FireBalls.Add(new FireBallClass(new Vector2(Gloables.RandomNumber.Next(1280), 
                             parent.Lava.Height - 600)));
                         fireballs[0].Play();
-                        timer2 = 0;
+                        TimeSinceLastRandomFire = 0;
                     }
 
                     
@@ -217,7 +217,7 @@ namespace Robot_2
                     }
                     // Indices are pushed in ascending order and popped in descending order, so
                     // each RemoveAt leaves the remaining indices valid.
-                    Stack<int> queue = new Stack<int>();
+                    Stack<int> RemoveThese = new Stack<int>();
                     for (int i = 0; i < FireBalls.Count; i++)
                     {
                         FireBalls[i].Update(ref normaldt);
@@ -229,12 +229,12 @@ namespace Robot_2
                         }
                         if (FireBalls[i].lifetime > 3000)
                         {
-                            queue.Push(i);
+                            RemoveThese.Push(i);
                         }
                     }
-                    while (queue.Count > 0)
+                    while (RemoveThese.Count > 0)
                     {
-                        FireBalls.RemoveAt(queue.Pop());
+                        FireBalls.RemoveAt(RemoveThese.Pop());
                     }
                 }
             }

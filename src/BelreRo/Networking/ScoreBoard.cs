@@ -894,11 +894,11 @@ namespace BelreRo.Networking
 
         int NumberOfScoresToSenderPerPacket = 30;
         Dictionary<string, double> PreviousHosts = new Dictionary<string, double>();
-        bool SendDate = false;
+        bool SendData = false;
 
-        float WaitForDateTimer = 0;
+        float WaitForDataTimer = 0;
      
-        const float TimeToWaitForDate = 5000;
+        const float TimeToWaitForData = 5000;
 
         float WaitForPeers = 0;
 
@@ -926,7 +926,7 @@ namespace BelreRo.Networking
         {
             Status = Network_Status.InSession;
             // Each session waits afresh for the other's scores.
-            WaitForDateTimer = 0;
+            WaitForDataTimer = 0;
         }
         private void _networkSession_Join(object sender, GamerJoinedEventArgs e)
         {
@@ -1081,7 +1081,7 @@ namespace BelreRo.Networking
                                 _networkSession.Dispose();
 
                             }
-                            SendDate = true;
+                            SendData = true;
                             AttemptingJoin = false;
                             CreatingSession = false;
                             Status = Network_Status.Finding;
@@ -1238,7 +1238,7 @@ namespace BelreRo.Networking
                         case Network_Status.InSession:
                             Packet_Score Score = new Packet_Score();
 
-                            if (SendDate)
+                            if (SendData)
                             {
                                 int NumberOfScoresSent = 0;
                                 int NumberOfPacketsSent = 0;
@@ -1308,9 +1308,9 @@ namespace BelreRo.Networking
                                 NumberOfPacketsSent++;
                                 SendScores.Clear();
                             }
-                            SendDate = false;
+                            SendData = false;
 
-                            WaitForDateTimer += dt;
+                            WaitForDataTimer += dt;
 
 
 
@@ -1324,7 +1324,7 @@ namespace BelreRo.Networking
                                 if (_networkSession.LocalGamers[0].IsDataAvailable)
                                 {
 
-                                    WaitForDateTimer = 0;
+                                    WaitForDataTimer = 0;
 
                                     NetworkGamer sender;
                                     HighScoreLevel DataReceived;
@@ -1367,7 +1367,7 @@ namespace BelreRo.Networking
                                 }
                             if (_networkSession.IsHost)
                             {
-                                if (WaitForDateTimer > TimeToWaitForDate)
+                                if (WaitForDataTimer > TimeToWaitForData)
                                 {
                                     _networkSession.EndGame();
                                 }
