@@ -74,7 +74,7 @@ namespace Robot_2
 
                 // Tiles are 50 pixels square. The loop covers the 3x3 block around the bomb's
                 // tile, cut at the grid's edges.
-                Point K = new Point((int)(this.pos.X / 50), (int)(this.pos.Y / 50));//get the tile posistion of the bomb
+                Point K = new Point((int)(this.pos.X / TileClass.TileSize), (int)(this.pos.Y / TileClass.TileSize));//get the tile posistion of the bomb
                 for (int x = Math.Max(K.X - 1, 0); x < Math.Min(K.X + 2, TileClass.HorTiles); x++)//scan around the bimb
                 {
                     for (int y = Math.Max(K.Y - 1, 0); y < Math.Min(K.Y + 2, TileClass.VerTiles); y++)
@@ -85,7 +85,7 @@ namespace Robot_2
                             {//if its a normal tile then break it, and show exspode and add to the score
                                 tiles[x, y].Enabled = false;
                                 // The +70,+25 offset lines the effect up with the tile on screen.
-                                parent.parent.BrickExspode.Trigger(new Vector2(x * 50 + 70, y * 50 + 25));
+                                parent.parent.BrickExspode.Trigger(new Vector2(x * TileClass.TileSize + 70, y * TileClass.TileSize + 25));
                                 parent.parent.CurrentScore += 1;
                             }
 

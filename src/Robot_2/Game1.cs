@@ -715,8 +715,8 @@ namespace Robot_2
             {
                 // Mouse pixel to tile: divide by 50, add the grid offset (40/50), subtract 1.6,
                 // then truncate.
-                Vector2 p = GameMouse.Editor_Pos / 50;
-                p += GridOffset / 50;
+                Vector2 p = GameMouse.Editor_Pos / TileClass.TileSize;
+                p += GridOffset / TileClass.TileSize;
                 p.X -= 1.6f;
                 p.X = (int)p.X;
 
@@ -725,7 +725,7 @@ namespace Robot_2
                 bool Handled = false;
                 for (int i = 0; i < GameTurrets.Count; i++)
                 {
-                    if (new Rectangle((int)GameTurrets[i].Pos.X, (int)GameTurrets[i].Pos.Y, 45, 50).Contains(new Point((int)(p.X * 50), (int)(p.Y * 50))))
+                    if (new Rectangle((int)GameTurrets[i].Pos.X, (int)GameTurrets[i].Pos.Y, 45, 50).Contains(new Point((int)(p.X * TileClass.TileSize), (int)(p.Y * TileClass.TileSize))))
                     {
                         GameTurrets.RemoveAt(i);
                         Handled = true;
@@ -734,14 +734,14 @@ namespace Robot_2
                 }
                 if (!Handled)
                 {
-                    GameTurrets.Add(new TurretClass(this, p * 50));
+                    GameTurrets.Add(new TurretClass(this, p * TileClass.TileSize));
                 }
             }
 
             if (GameMouse.ClickedR)
             {
-                Vector2 p = GameMouse.Editor_Pos / 50;
-                p += GridOffset / 50;
+                Vector2 p = GameMouse.Editor_Pos / TileClass.TileSize;
+                p += GridOffset / TileClass.TileSize;
                 p.X -= 1.6f;
                 p.X = (int)p.X;
 
@@ -750,7 +750,7 @@ namespace Robot_2
                 bool Handled = false;
                 for (int i = 0; i < GameObjects.Count; i++)
                 {
-                    if (new Rectangle((int)GameObjects[i].Pos.X, (int)GameObjects[i].Pos.Y, 45, 50).Contains(new Point((int)(p.X * 50), (int)(p.Y * 50))))
+                    if (new Rectangle((int)GameObjects[i].Pos.X, (int)GameObjects[i].Pos.Y, 45, 50).Contains(new Point((int)(p.X * TileClass.TileSize), (int)(p.Y * TileClass.TileSize))))
                     {
                         GameObjects.RemoveAt(i);
                         Handled = true;
@@ -759,15 +759,15 @@ namespace Robot_2
                 }
                 if (!Handled)
                 {
-                    GameObjects.Add(new ObjectClass(Content, p * 50));
+                    GameObjects.Add(new ObjectClass(Content, p * TileClass.TileSize));
                 }
             }
 
             if (Kb.IsKeyDown(Keys.D2) & LastKb.IsKeyUp(Keys.D2) || Kb.IsKeyDown(Keys.D1) & LastKb.IsKeyUp(Keys.D1) || Kb.IsKeyDown(Keys.D3) & LastKb.IsKeyUp(Keys.D3)
                 || Kb.IsKeyDown(Keys.D4) & LastKb.IsKeyUp(Keys.D4) || Kb.IsKeyDown(Keys.D5) & LastKb.IsKeyUp(Keys.D5) || Kb.IsKeyDown(Keys.D6) & LastKb.IsKeyUp(Keys.D6))
             {
-                Vector2 p = GameMouse.Editor_Pos / 50;
-                p += GridOffset / 50;
+                Vector2 p = GameMouse.Editor_Pos / TileClass.TileSize;
+                p += GridOffset / TileClass.TileSize;
                 p.X -= 1.6f;
                 p.X = (int)p.X;
 
@@ -776,7 +776,7 @@ namespace Robot_2
                 bool Handled = false;
                 for (int i = 0; i < GameUpgades.Count; i++)
                 {
-                    if (new Rectangle((int)GameUpgades[i].Pos.X, (int)GameUpgades[i].Pos.Y, 50, 50).Contains(new Point((int)(p.X * 50), (int)(p.Y * 50))))
+                    if (new Rectangle((int)GameUpgades[i].Pos.X, (int)GameUpgades[i].Pos.Y, TileClass.TileSize, TileClass.TileSize).Contains(new Point((int)(p.X * TileClass.TileSize), (int)(p.Y * TileClass.TileSize))))
                     {
                         GameUpgades.RemoveAt(i);
                         Handled = true;
@@ -786,24 +786,24 @@ namespace Robot_2
                 if (!Handled)
                 {
                     if (Kb.IsKeyDown(Keys.D6))
-                        GameUpgades.Add(new UpgradeClass(p * 50, 5));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 5));
                     else if (Kb.IsKeyDown(Keys.D5))
-                        GameUpgades.Add(new UpgradeClass(p * 50, 4));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 4));
                     else if (Kb.IsKeyDown(Keys.D4))
-                        GameUpgades.Add(new UpgradeClass(p * 50, 3));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 3));
                     else if (Kb.IsKeyDown(Keys.D3))
-                        GameUpgades.Add(new UpgradeClass(p * 50, 2));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 2));
                     else if (Kb.IsKeyUp(Keys.D1))
-                        GameUpgades.Add(new UpgradeClass(p * 50, 0));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 0));
                     else
-                        GameUpgades.Add(new UpgradeClass(p * 50, 1));
+                        GameUpgades.Add(new UpgradeClass(p * TileClass.TileSize, 1));
                 }
             }
 
             if (GameMouse.ClickedL && Kb.IsKeyDown(Keys.LeftControl))
             {
-                Vector2 p = GameMouse.Editor_Pos / 50;
-                p += GridOffset / 50;
+                Vector2 p = GameMouse.Editor_Pos / TileClass.TileSize;
+                p += GridOffset / TileClass.TileSize;
                 p.X -= 1.6f;
                 p.X = (int)p.X;
 
@@ -814,7 +814,7 @@ namespace Robot_2
                 bool Handled = false;
                 for (int i = 0; i < GameBackdrops.Count; i++)
                 {
-                    if (GameBackdrops[i].Pos == p * 50)
+                    if (GameBackdrops[i].Pos == p * TileClass.TileSize)
                     {
                         Handled = true;
                         GameBackdrops[i].Id++;
@@ -834,14 +834,14 @@ namespace Robot_2
 
                 if (!Handled)
                 {
-                    GameBackdrops.Add(new BackgroundClass(p * 50, 0));
+                    GameBackdrops.Add(new BackgroundClass(p * TileClass.TileSize, 0));
                 }
             }
 
             if (GameMouse.HoldL && Kb.IsKeyUp(Keys.LeftControl))
             {
-                Vector2 p = GameMouse.Editor_Pos / 50;
-                p += GridOffset / 50;
+                Vector2 p = GameMouse.Editor_Pos / TileClass.TileSize;
+                p += GridOffset / TileClass.TileSize;
                 p.X -= 1.6f;
                 p.X = (int)p.X;
 
@@ -863,7 +863,7 @@ namespace Robot_2
                 }
             }
 
-            PerformanceIncressTop = (int)((Camera.Y - 1280) / 50);
+            PerformanceIncressTop = (int)((Camera.Y - 1280) / TileClass.TileSize);
             if (PerformanceIncressTop < 0)
                 PerformanceIncressTop = 0;
             if (PerformanceIncressTop > TileClass.VerTiles - 10)
@@ -880,10 +880,10 @@ namespace Robot_2
 
             if (Kb.IsKeyDown(Keys.B))
             {
-                Editor_Start = GameMouse.Editor_Pos / 50;
+                Editor_Start = GameMouse.Editor_Pos / TileClass.TileSize;
 
-                Editor_Start.X = ((int)Editor_Start.X) * 50;
-                Editor_Start.Y = ((int)Editor_Start.Y) * 50;
+                Editor_Start.X = ((int)Editor_Start.X) * TileClass.TileSize;
+                Editor_Start.Y = ((int)Editor_Start.Y) * TileClass.TileSize;
             }
 
 
@@ -936,7 +936,7 @@ namespace Robot_2
                 for (int y = PerformanceIncressTop; y < (PerformanceIncressTop + 50) && y < TileClass.VerTiles; y++)
                 {
                     gameBatch.Draw(Editor_Grid, new Vector2(x * TileClass.TileSize, y * TileClass.TileSize) + GridOffset - Camera, Color.White);
-                    Tiles[x, y].Draw(ref gameBatch, new Vector2(x, y) * 50 + GridOffset, ref Camera);
+                    Tiles[x, y].Draw(ref gameBatch, new Vector2(x, y) * TileClass.TileSize + GridOffset, ref Camera);
                 }
             }
         }
@@ -1118,7 +1118,7 @@ namespace Robot_2
             {
                 if (Editor_Mode)
                 {
-                    guiBatch.DrawString(GameFont, (Camera.Y / 50).ToString(), new Vector2(50, 50), Color.White);
+                    guiBatch.DrawString(GameFont, (Camera.Y / TileClass.TileSize).ToString(), new Vector2(50, 50), Color.White);
                 }
             }
 
@@ -1140,9 +1140,9 @@ namespace Robot_2
         {
             guiBatch.Begin();
             if (Editor_Current_Tile != 8)
-                guiBatch.Draw(TileTextures[Editor_Current_Tile], new Vector2(10, 10), new Rectangle(0, 0, 50, 50), Color.White);
+                guiBatch.Draw(TileTextures[Editor_Current_Tile], new Vector2(10, 10), new Rectangle(0, 0, TileClass.TileSize, TileClass.TileSize), Color.White);
             else
-                guiBatch.Draw(Editor_Grid, new Vector2(10, 10), new Rectangle(0, 0, 50, 50), Color.White);
+                guiBatch.Draw(Editor_Grid, new Vector2(10, 10), new Rectangle(0, 0, TileClass.TileSize, TileClass.TileSize), Color.White);
 
             guiBatch.DrawString(GameFont, GameMouse.Editor_Pos.ToString(), new Vector2(1000, 600), Color.White);
             guiBatch.End();
@@ -1240,7 +1240,7 @@ namespace Robot_2
             else
             {
                 //fixing bench marking
-                PerformanceIncressTop = (int)((Camera.Y - 1280) / 50);
+                PerformanceIncressTop = (int)((Camera.Y - 1280) / TileClass.TileSize);
                 if (PerformanceIncressTop < 0)
                     PerformanceIncressTop = 0;
                 if (PerformanceIncressTop > TileClass.VerTiles - 10)
@@ -1249,7 +1249,7 @@ namespace Robot_2
                 // Tiles are updated and drawn only from about 1280 px above the camera top down to
                 // 400 px below the lava, which limits per-frame work. The top row is clamped to at
                 // least 10 rows from the bottom.
-                PerformanceIncressBottom = (int)((Lava.Height + 400) / 50);
+                PerformanceIncressBottom = (int)((Lava.Height + 400) / TileClass.TileSize);
 
                 if (!PraticeModeEditor)
                 {
@@ -1300,7 +1300,7 @@ namespace Robot_2
                                 ShowingTutorial = true;
                             }
                         }
-                        else if (new Rectangle(45 + (50 * 20), 48850 - (50 * 16), 60, 50).Contains(p))
+                        else if (new Rectangle(45 + (TileClass.TileSize * 20), 48850 - (TileClass.TileSize * 16), 60, 50).Contains(p))
                         {
                             if (CurrentTutorial <= 3)
                             {
@@ -1308,7 +1308,7 @@ namespace Robot_2
                                 ShowingTutorial = true;
                             }
                         }
-                        else if (new Rectangle(45 + (50 * 17), 48850 - (50 * 21), 60, 50).Contains(p))
+                        else if (new Rectangle(45 + (TileClass.TileSize * 17), 48850 - (TileClass.TileSize * 21), 60, 50).Contains(p))
                         {
                             if (CurrentTutorial <= 4)
                             {
@@ -1374,7 +1374,7 @@ namespace Robot_2
                                 {
                                     // Type 8 tiles are set to explode once their top (+20 px)
                                     // sinks below the lava surface.
-                                    if ((y * 50 + 20) > Lava.Height)
+                                    if ((y * TileClass.TileSize + 20) > Lava.Height)
                                     {
                                         Tiles[x, y].BlowUp = true;
                                     }
@@ -1395,7 +1395,7 @@ namespace Robot_2
 
                                 if (Tiles[x, y].Type == 8)
                                 {
-                                    if ((y * 50 + 20) > Lava.Height)
+                                    if ((y * TileClass.TileSize + 20) > Lava.Height)
                                     {
                                         Tiles[x, y].BlowUp = true;
                                     }
@@ -1742,7 +1742,7 @@ namespace Robot_2
                             // The start point cannot be raised above the personal-best height, so
                             // practice is limited to ground already reached. PersonalBest is in
                             // pixels, so it is divided by 50 for tile rows.
-                            if (PraticeStartPos.Y > PersonalBest / 50)
+                            if (PraticeStartPos.Y > PersonalBest / TileClass.TileSize)
                             {
                                 // As with S, ten rows only where they stay inside the tower.
                                 if (Kb.IsKeyDown(Keys.LeftShift) && PraticeStartPos.Y - 10 >= 0)
@@ -1768,7 +1768,7 @@ namespace Robot_2
                     }
 
                     // The stick, like W, stops at the personal best.
-                    if (Pad.ThumbSticks.Left.Y > 0.2f && PraticeStartPos.Y > PersonalBest / 50)
+                    if (Pad.ThumbSticks.Left.Y > 0.2f && PraticeStartPos.Y > PersonalBest / TileClass.TileSize)
                     {
                         PraticeStartPos.Y -= Pad.ThumbSticks.Left.Y;
 
@@ -1781,12 +1781,12 @@ namespace Robot_2
                         if (HelpMode)
                             HelpMode = false;
                         else
-                            Lava.Height = PraticeStartPos.Y * 50 + 150;
+                            Lava.Height = PraticeStartPos.Y * TileClass.TileSize + 150;
                     }
 
                     // cam is how many tile rows the start marker sits below the camera top. The
                     // camera scrolls faster the further the marker is outside rows 1 to 11.
-                    int cam = (int)(PraticeStartPos.Y - (Camera.Y / 50));
+                    int cam = (int)(PraticeStartPos.Y - (Camera.Y / TileClass.TileSize));
                     if (cam < -20)
                         Camera.Y -= 120;
                     else if (cam < -10)
@@ -1812,7 +1812,7 @@ namespace Robot_2
                     {
                         PraticeModeEditor = false;
                         GameOver = false;
-                        Player.Set(PraticeStartPos * 50);
+                        Player.Set(PraticeStartPos * TileClass.TileSize);
                         for (int i = 0; i < GameTurrets.Count; i++)
                         {
                             GameTurrets[i].Actiavated = true;
@@ -1822,7 +1822,7 @@ namespace Robot_2
 
                         for (int i = 0; i < GameUpgades.Count; i++)
                         {
-                            if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * 50)
+                            if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * TileClass.TileSize)
                             {
                                 if (GameUpgades[i].type == 1)
                                 {
@@ -1858,37 +1858,37 @@ namespace Robot_2
                     // The edge columns are drawn a second time one tile further out, so the frame
                     // extends past the grid.
                     if (x == 0)
-                        Tiles[x, y].Draw(ref gameBatch, new Vector2(x - 1, y) * 50 + GridOffset, ref Camera);
+                        Tiles[x, y].Draw(ref gameBatch, new Vector2(x - 1, y) * TileClass.TileSize + GridOffset, ref Camera);
                     if (x == TileClass.HorTiles - 1)
-                        Tiles[x, y].Draw(ref gameBatch, new Vector2(x + 1, y) * 50 + GridOffset, ref Camera);
+                        Tiles[x, y].Draw(ref gameBatch, new Vector2(x + 1, y) * TileClass.TileSize + GridOffset, ref Camera);
 
-                    Tiles[x, y].Draw(ref gameBatch, new Vector2(x, y) * 50 + GridOffset, ref Camera);
+                    Tiles[x, y].Draw(ref gameBatch, new Vector2(x, y) * TileClass.TileSize + GridOffset, ref Camera);
                 }
             }
 
             if (PraticeModeEditor)
             {
-                gameBatch.Draw(Editor_Grid, PraticeStartPos * 50 - Camera + GridOffset + Vector2.One, Color.Black);
-                gameBatch.Draw(Editor_Grid, PraticeStartPos * 50 - Camera + GridOffset, Color.White);
+                gameBatch.Draw(Editor_Grid, PraticeStartPos * TileClass.TileSize - Camera + GridOffset + Vector2.One, Color.Black);
+                gameBatch.Draw(Editor_Grid, PraticeStartPos * TileClass.TileSize - Camera + GridOffset, Color.White);
 
                 if (Tiles[(int)PraticeStartPos.X, (int)PraticeStartPos.Y].Type == 0)
                 {
                     // A start is valid only on an empty tile outside the skipped rows 599 to 746.
                     if (PraticeStartPos.Y < 599 || PraticeStartPos.Y > 746)
                     {
-                        gameBatch.DrawString(GameFont, "S", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(21, -9), Color.Black);
-                        gameBatch.DrawString(GameFont, "S", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(20, -10), Color.White);
+                        gameBatch.DrawString(GameFont, "S", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(21, -9), Color.Black);
+                        gameBatch.DrawString(GameFont, "S", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(20, -10), Color.White);
                     }
                     else
                     {
-                        gameBatch.DrawString(GameFont, "X", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(21, -9), Color.Black);
-                        gameBatch.DrawString(GameFont, "X", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(20, -10), Color.Red);
+                        gameBatch.DrawString(GameFont, "X", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(21, -9), Color.Black);
+                        gameBatch.DrawString(GameFont, "X", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(20, -10), Color.Red);
                     }
                 }
                 else
                 {
-                    gameBatch.DrawString(GameFont, "X", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(21, -9), Color.Black);
-                    gameBatch.DrawString(GameFont, "X", PraticeStartPos * 50 - Camera + GridOffset + new Vector2(20, -10), Color.Red);
+                    gameBatch.DrawString(GameFont, "X", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(21, -9), Color.Black);
+                    gameBatch.DrawString(GameFont, "X", PraticeStartPos * TileClass.TileSize - Camera + GridOffset + new Vector2(20, -10), Color.Red);
                 }
             }
         }
@@ -2215,7 +2215,7 @@ namespace Robot_2
             GameOver = false;
             PraticeModeEditor = true;
             // The practice start defaults to the player's current tile.
-            PraticeStartPos = Player.Pos / 50;
+            PraticeStartPos = Player.Pos / TileClass.TileSize;
             PraticeStartPos.X = (int)PraticeStartPos.X;
             PraticeStartPos.Y = (int)PraticeStartPos.Y;
 
@@ -2474,7 +2474,7 @@ namespace Robot_2
                             InGameMenu = false;
                             PraticeModeEditor = false;
                             GameOver = false;
-                            Player.Set(PraticeStartPos * 50);
+                            Player.Set(PraticeStartPos * TileClass.TileSize);
                             for (int i = 0; i < GameTurrets.Count; i++)
                             {
                                 GameTurrets[i].Actiavated = true;
@@ -2484,7 +2484,7 @@ namespace Robot_2
 
                             for (int i = 0; i < GameUpgades.Count; i++)
                             {
-                                if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * 50)
+                                if (GameUpgades[i].Pos.Y > PraticeStartPos.Y * TileClass.TileSize)
                                 {
                                     if (GameUpgades[i].type == 1)
                                     {
@@ -2505,7 +2505,7 @@ namespace Robot_2
                         }
                         else
                         {
-                            Player.Set(PraticeStartPos * 50);
+                            Player.Set(PraticeStartPos * TileClass.TileSize);
                             for (int i = 0; i < GameTurrets.Count; i++)
                             {
                                 GameTurrets[i].Actiavated = true;

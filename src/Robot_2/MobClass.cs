@@ -673,7 +673,7 @@ namespace Robot_2
 		{
 			// 50 is the tile size in pixels. Only the 3x3 block of tiles around the cell holding
 			// Pos is tested.
-			Point tilestest = new Point((int)Pos.X / 50, (int)Pos.Y / 50);
+			Point tilestest = new Point((int)Pos.X / TileClass.TileSize, (int)Pos.Y / TileClass.TileSize);
 
 			bool velset = false;
 
@@ -686,7 +686,7 @@ namespace Robot_2
 
 			Rectangle PosVelY = new Rectangle((int)(Pos.X) + 3, (int)(Pos.Y + Vel.Y+0.5f),34, 40);
 
-			Rectangle TileRec = new Rectangle(0,0,50,50);
+			Rectangle TileRec = new Rectangle(0, 0, TileClass.TileSize, TileClass.TileSize);
 			bool Brk;
 			for (int X = tilestest.X - 1; X < tilestest.X + 2; X++)
 			{
@@ -712,17 +712,17 @@ namespace Robot_2
 							// grazing its edge does no damage.
 							if (tiles[X, Y].Type == 7)
 							{
-								TileRec.X = (X * 50) + 2;
-								TileRec.Y = (Y * 50) + 2;
+								TileRec.X = (X * TileClass.TileSize) + 2;
+								TileRec.Y = (Y * TileClass.TileSize) + 2;
 								TileRec.Width = 46;
 								TileRec.Height = 46;
 							}
 							else
 							{
-								TileRec.X = X * 50;
-								TileRec.Y = Y * 50;
-								TileRec.Width = 50;
-								TileRec.Height = 50;
+								TileRec.X = X * TileClass.TileSize;
+								TileRec.Y = Y * TileClass.TileSize;
+								TileRec.Width = TileClass.TileSize;
+								TileRec.Height = TileClass.TileSize;
 							}
 
 							// If the player already overlaps a type 5 tile, that tile is ignored,
@@ -766,12 +766,12 @@ namespace Robot_2
 									// box height). When rising, he snaps to just below the tile.
 									if (Vel.Y > 1)
 									{
-										Pos.Y = Y * 50 - 40;
+										Pos.Y = Y * TileClass.TileSize - 40;
 									}
 									else if ((Vel.Y < -1))
 									{
 
-										Pos.Y = Y * 50 + 51;
+										Pos.Y = Y * TileClass.TileSize + 51;
 									}
 
 									// Any downward speed counts as landing: it resets the ground
@@ -806,7 +806,7 @@ namespace Robot_2
 										if ((tiles[X, Y].Type == 3) && (tiles[X, Y].Enabled) && (!tiles[X, Y].Sprite.Animate))
 										{
 											tiles[X, Y].Sprite.Reset(true);
-											parent.CrumbleEffect.Trigger((new Vector2(X*50+40,Y*50))+new Vector2(20,50));
+											parent.CrumbleEffect.Trigger((new Vector2(X*TileClass.TileSize+40,Y*TileClass.TileSize))+new Vector2(20,50));
 										}
 
 									}
@@ -906,11 +906,11 @@ namespace Robot_2
 										// teleports.
 										if (Vel.X < -5)
 										{
-											Pos.X = X * 50 + 52;
+											Pos.X = X * TileClass.TileSize + 52;
 										}
 										else if (Vel.X > 5)
 										{
-											Pos.X = X * 50 - 41;
+											Pos.X = X * TileClass.TileSize - 41;
 										}
 										Vel.X = 0;
 									}

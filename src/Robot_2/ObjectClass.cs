@@ -66,29 +66,29 @@ namespace Robot_2
         {
             // The object must stay at least one tile away from the array edges, or the 3x3 scan
             // indexes out of range and throws.
-            Point Index = new Point((int)(Pos.X / 50), (int)(Pos.Y / 50));
+            Point Index = new Point((int)(Pos.X / TileClass.TileSize), (int)(Pos.Y / TileClass.TileSize));
             bool breakall = false;
             // Separate boxes for the horizontal and the vertical move, so each axis is resolved on
             // its own.
             Rectangle X = new Rectangle((int)(Pos.X + Vel.X), (int)(Pos.Y), 45, 50);
             Rectangle Y = new Rectangle((int)(Pos.X), (int)(Pos.Y + Vel.Y), 45, 50);
-            Rectangle Tile = new Rectangle(0, 0, 50, 50);
+            Rectangle Tile = new Rectangle(0, 0, TileClass.TileSize, TileClass.TileSize);
 
             for (int i = Index.X - 1; i < Index.X + 2; i++)
                 for (int j = Index.Y - 1; j < Index.Y + 2; j++)
                     if (tiles[i, j].Type != 0 && tiles[i, j].Enabled)
                     {
-                        Tile.X = i * 50;
-                        Tile.Y = j * 50;
-                        Tile.Width = 50;
-                        Tile.Height = 50;
+                        Tile.X = i * TileClass.TileSize;
+                        Tile.Y = j * TileClass.TileSize;
+                        Tile.Width = TileClass.TileSize;
+                        Tile.Height = TileClass.TileSize;
                         if (Y.Intersects(Tile) && !breakall)
                         {
                             // Snaps only above 1 pixel per step: onto the tile top (height 50)
                             // when falling, or under the tile when rising.
-                            if (Vel.Y > 1) Pos.Y = j * 50 - 50;
+                            if (Vel.Y > 1) Pos.Y = j * TileClass.TileSize - 50;
                             else if (Vel.Y < -1)
-                                Pos.Y = j * 50 + 50;
+                                Pos.Y = j * TileClass.TileSize + TileClass.TileSize;
 
 
                             if (Vel.Y > 0)
@@ -130,10 +130,10 @@ namespace Robot_2
                                 // places it 45 pixels before the tile's left edge. Slower contacts
                                 // just stop.
                                 if (Vel.X < -5)
-                                    Pos.X = i * 50 + 52;
+                                    Pos.X = i * TileClass.TileSize + 52;
 
                                 else if (Vel.X > 5)
-                                    Pos.X = i * 50 - 45;
+                                    Pos.X = i * TileClass.TileSize - 45;
                                 Vel.X = 0;
 
                             }

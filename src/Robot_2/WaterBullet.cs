@@ -35,13 +35,13 @@ namespace Robot_2
 				// Only the 50-pixel tile holding the top-left corner is tested, so a shot is
 				// stopped by the tile under that point alone.
 				Point tp = new Point(
-					(int)(Pos.X / 50),
-					(int)(Pos.Y / 50));
+					(int)(Pos.X / TileClass.TileSize),
+					(int)(Pos.Y / TileClass.TileSize));
 				Rectangle tilerect = new Rectangle(
-					tp.X * 50,
-					tp.Y * 50,
-					50,
-					50);
+					tp.X * TileClass.TileSize,
+					tp.Y * TileClass.TileSize,
+					TileClass.TileSize,
+					TileClass.TileSize);
 
 				if (thisrect.Intersects(tilerect))
 				{
