@@ -321,7 +321,7 @@ namespace Robot_2
             if (Editor_Mode)
                 IsMouseVisible = true;
 
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < TileTextures.Length; i++)
             {
                 TileTextures[i] = Content.Load<Texture2D>(@"imgs\tiles\tile" + (i + 1).ToString());
             }
@@ -656,7 +656,7 @@ namespace Robot_2
 
             // All 1000 slots are cleared to -1 first, so entries from an earlier, longer score
             // list do not linger. More than 1000 scores would overflow this array.
-            for (int i = 0; i < 1000; i++)
+            for (int i = 0; i < ScoreLoc.Length; i++)
             {
                 ScoreLoc[i] = -1;
             }

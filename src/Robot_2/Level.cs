@@ -166,7 +166,7 @@ namespace Robot_2
             // overlap.
             LargeCarts[1] = new Cart(new Vector2(0, -30) + new Vector2(2, 0.4f) * 200, new Vector2(2, 0.4f), Content.Load<Texture2D>("imgs\\background\\cart1"));
             LargeCarts[2] = new Cart(new Vector2(0, -30) + new Vector2(2, 0.4f) * 500, new Vector2(2, 0.4f), Content.Load<Texture2D>("imgs\\background\\cart1"));
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SmallCarts.Length; i++)
             {
                 // Small carts are spaced 140 frames apart along the leftward track.
                 SmallCarts[i] = new Cart(new Vector2(1280, 300) + new Vector2(-2, 0.4f) * i * 140, new Vector2(-2, 0.4f), Content.Load<Texture2D>("imgs\\background\\cart2"));
@@ -238,11 +238,11 @@ namespace Robot_2
                 RBoxs[i].Update();
             }
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < LargeCarts.Length; i++)
             {
                 LargeCarts[i].Update();
             }
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SmallCarts.Length; i++)
             {
                 SmallCarts[i].Update();
             }
@@ -287,14 +287,14 @@ namespace Robot_2
             sb.Draw(WireBackGround2, (WireBackGroundPos - Camera) * WireLayer + new Vector2(0, 1280), Color.White);
             //cycle through cart lists
 
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < SmallCarts.Length; i++)
             {
                 SmallCarts[i].Draw(ref sb, WireBackGroundPos, Camera, WireLayer);
                 // The second draw places the carts on the next tile, 1280 screen pixels below.
                 SmallCarts[i].Draw(ref sb, WireBackGroundPos + new Vector2(0, 1280 / WireLayer), Camera, WireLayer);
             }
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < LargeCarts.Length; i++)
             {
                 LargeCarts[i].Draw(ref sb, WireBackGroundPos, Camera, WireLayer);
                 LargeCarts[i].Draw(ref sb, WireBackGroundPos + new Vector2(0, 1280 / WireLayer), Camera, WireLayer);

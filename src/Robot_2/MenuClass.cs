@@ -167,7 +167,7 @@ namespace Robot_2
             //Update Effects
             Parent.BublbesEffect.Trigger(new Microsoft.Xna.Framework.Vector2(640, 1000));
             //update Menu Buttons
-            for (int a = 0; a < 4; a++)
+            for (int a = 0; a < Buttons.Length; a++)
             {
                 Buttons[a].Update(dt);
             }
@@ -689,7 +689,7 @@ namespace Robot_2
             // Everything is drawn through MenuMatrix, so the slide moves all elements together.
             sb.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, null, null, null, null, MenuMatrix);
             // The logo fades out as the score table fades in, because the two overlap.
-            sb.Draw(Logo, new Vector2((float)640 - (Logo.Width / 2), 50), (Color.White) * (float)Math.Abs((1 - ScoresFade)));
+            sb.Draw(Logo, new Vector2(640 - (Logo.Width / 2), 50), (Color.White) * Math.Abs((1 - ScoresFade)));
             for (int a = 0; a < 10; a++)
             {
                 // The lava strips are offset by 25 pixels each. The middle strip is drawn after
@@ -704,7 +704,7 @@ namespace Robot_2
 
             if (SplashScreen == false)
             {
-                for (int a = 0; a < 4; a++)
+                for (int a = 0; a < Buttons.Length; a++)
                 {
                     Buttons[a].Draw(ref sb);//icon
                 }
@@ -996,7 +996,7 @@ namespace Robot_2
                 {
                     Fade -= 2;
                 }
-                sb.Draw(PressAToPlay, new Microsoft.Xna.Framework.Vector2(640 - PressAToPlay.Width / 2f, 400),Color.White * (float)Math.Abs(Fade));
+                sb.Draw(PressAToPlay, new Microsoft.Xna.Framework.Vector2(640 - PressAToPlay.Width / 2f, 400),Color.White * Math.Abs(Fade));
             }
             
         }

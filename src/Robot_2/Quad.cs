@@ -22,7 +22,7 @@ namespace Robot_2
             // on every DrawHitRect call, so only TestLine2 needs filling here.
             TestLine = new VertexPositionColor[64];
             TestLine2 = new VertexPositionColor[64];
-            for (int a = 0; a < 64; a++)
+            for (int a = 0; a < TestLine2.Length; a++)
             {
 
                 TestLine2[a] = new VertexPositionColor(new Vector3(0, 0, 0), Color.White);
@@ -76,7 +76,7 @@ namespace Robot_2
         {
             if (TexNo != 8)
             {
-                for (int b = 0; b < 64; b++)
+                for (int b = 0; b < TestLine.Length; b++)
                 {
 
                     // Y runs from -TexRes.Y to 1008 - TexRes.Y. For example, TexRes.Y = 100 gives
@@ -93,12 +93,12 @@ namespace Robot_2
                 // The transforms must run in this order: camera translation, then zoom scaling,
                 // then projection. Scaling after projection would scale clip-space values instead
                 // of pixels.
-                for (int e = 0; e < 64; e++)
+                for (int e = 0; e < TestLine.Length; e++)
                 {
                     TestLine[e].Position = VectorFunctions.Transform(TestLine[e].Position, ViewMatrix);
                 }
 
-                for (int e = 0; e < 64; e++)
+                for (int e = 0; e < TestLine.Length; e++)
                 {
                     // Only the X and Y scale terms of the zoom matrix are used. Any translation or
                     // rotation in it is ignored, and Z is forced to 0.
@@ -106,7 +106,7 @@ namespace Robot_2
                 }
                 //Projection Matrix
                 Matrix ProjectionMatrix = Matrix.CreateOrthographicOffCenter(0, Parent.Parent.GraphicsDevice.PresentationParameters.BackBufferWidth, Parent.Parent.GraphicsDevice.PresentationParameters.BackBufferHeight, 0, 0, 1);
-                for (int e = 0; e < 64; e++)
+                for (int e = 0; e < TestLine.Length; e++)
                 {
                     TestLine[e].Position = VectorFunctions.Transform(TestLine[e].Position, ProjectionMatrix);
                 }
@@ -318,7 +318,7 @@ namespace Robot_2
             NodeCount = nodecount;
             if (hasnodes == true)
             {
-                for (int a = 0; a < 17; a++)
+                for (int a = 0; a < Nodes.Length; a++)
                 {
                     // Each node needs the parent's GraphicsDevice, so the Arm1 passed in must
                     // already have its device created.
