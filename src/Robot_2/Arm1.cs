@@ -34,11 +34,6 @@ namespace Robot_2
     {
         public Vector2 Position;
         public Matrix TranslationMatrix = Matrix.Identity;
-
-        public Vector2 get_pos()
-        {
-            return Position;
-        }
     }
 
     /// <summary>
@@ -46,16 +41,5 @@ namespace Robot_2
     /// </summary>
     public class Player
     {
-    }
-
-    public static class VectorFunctions
-    {
-        /// <summary>
-        /// The point moved by the matrix.
-        /// </summary>
-        public static Vector3 Transform(Vector3 position, Matrix matrix)
-        {
-            return Vector3.Transform(position, matrix);
-        }
     }
 }

@@ -88,14 +88,14 @@ namespace Robot_2
                 // The node's origin is taken relative to the camera before the camera matrix
                 // applies. A node at the camera position therefore lands where the camera matrix
                 // alone puts the origin.
-                Matrix ViewMatrix = Parent.Parent.Camera.TranslationMatrix * Matrix.CreateTranslation((Cord - Parent.Parent.Camera.get_pos()).X, (Cord - Parent.Parent.Camera.get_pos()).Y, 0);
+                Matrix ViewMatrix = Parent.Parent.Camera.TranslationMatrix * Matrix.CreateTranslation((Cord - Parent.Parent.Camera.Position).X, (Cord - Parent.Parent.Camera.Position).Y, 0);
 
                 // The transforms must run in this order: camera translation, then zoom scaling,
                 // then projection. Scaling after projection would scale clip-space values instead
                 // of pixels.
                 for (int e = 0; e < TestLine.Length; e++)
                 {
-                    TestLine[e].Position = VectorFunctions.Transform(TestLine[e].Position, ViewMatrix);
+                    TestLine[e].Position = Vector3.Transform(TestLine[e].Position, ViewMatrix);
                 }
 
                 for (int e = 0; e < TestLine.Length; e++)
@@ -108,7 +108,7 @@ namespace Robot_2
                 Matrix ProjectionMatrix = Matrix.CreateOrthographicOffCenter(0, Parent.Parent.GraphicsDevice.PresentationParameters.BackBufferWidth, Parent.Parent.GraphicsDevice.PresentationParameters.BackBufferHeight, 0, 0, 1);
                 for (int e = 0; e < TestLine.Length; e++)
                 {
-                    TestLine[e].Position = VectorFunctions.Transform(TestLine[e].Position, ProjectionMatrix);
+                    TestLine[e].Position = Vector3.Transform(TestLine[e].Position, ProjectionMatrix);
                 }
                 //general State
 
