@@ -15,7 +15,7 @@ namespace BelreRo
         private List<TextAnimation> Text_Animations = new List<TextAnimation>();
         private List<BaseModifyer> Modifyers = new List<BaseModifyer>();
         /// <summary>
-        /// The shadow is set in the constructor and nothing shown changes it afterwards.
+        /// The shadow is set in the constructor and nothing changes it afterwards.
         /// </summary>
         private bool Shadow;
 

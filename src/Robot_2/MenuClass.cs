@@ -18,7 +18,7 @@ namespace Robot_2
     public class MenuClass
     {
         /// <summary>
-        /// Updated every frame but not read by the code shown.
+        /// Updated every frame but never read.
         /// </summary>
         private int Last_Opt = 0;//last option selected
         public int Opt_Selected = 0;

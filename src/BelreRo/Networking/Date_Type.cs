@@ -3,7 +3,7 @@ using System;
 namespace BelreRo.Networking
 {
     /// <summary>
-    /// Kinds of networked data; EndOfDate presumably terminates a packet.
+    /// Kinds of networked data; EndOfDate marks the end of a packet.
     /// </summary>
     public enum Date_Type
     {
