@@ -1008,18 +1008,18 @@ namespace Robot_2
 
 				for (int i = 0; i < TimeTrail.Count; i++)
 				{
-					float LVar = TimeTrail[i].LifeTime;
-					if (LVar > 1)
-						LVar = 1;
+					float Life = TimeTrail[i].LifeTime;
+					if (Life > 1)
+						Life = 1;
 
 					if (TimeTrail[i].FacingLeft)
 					{
 						
-						sb.Draw(Sprite, TimeTrail[i].Pos - cam, null, Color.White * LVar * 0.3f, 0, Vector2.Zero, 1, SpriteEffects.FlipHorizontally, 0);
+						sb.Draw(Sprite, TimeTrail[i].Pos - cam, null, Color.White * Life * 0.3f, 0, Vector2.Zero, 1, SpriteEffects.FlipHorizontally, 0);
 					}
 					else
 					{
-						sb.Draw(Sprite, TimeTrail[i].Pos - cam, Color.White * LVar * 0.3f);
+						sb.Draw(Sprite, TimeTrail[i].Pos - cam, Color.White * Life * 0.3f);
 					}
 				}
 

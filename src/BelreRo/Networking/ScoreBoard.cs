@@ -461,12 +461,12 @@ namespace BelreRo.Networking
 
                 if (!key.Value.AllowMoreThanOneScorePerUser)
                 {
-                    List<string> temp2 = new List<string>();
+                    List<string> SeenNames = new List<string>();
                     for (int i = 0; i < key.Value.Scores.Count; i++)
                     {
-                        if (!temp2.Contains(key.Value.Scores[i].Name.ToLower()))
+                        if (!SeenNames.Contains(key.Value.Scores[i].Name.ToLower()))
                         {
-                            temp2.Add(key.Value.Scores[i].Name.ToLower());
+                            SeenNames.Add(key.Value.Scores[i].Name.ToLower());
                         }
                         else
                         {
