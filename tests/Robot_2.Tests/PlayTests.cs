@@ -96,9 +96,11 @@ namespace Robot_2.Tests
                 Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 2 }, new[] { tiles[5, 994].Type, tiles[9, 992].Type, tiles[13, 990].Type, tiles[17, 988].Type, tiles[13, 986].Type, tiles[9, 984].Type, tiles[5, 982].Type });
                 tiles[0, 995].LoadTexture(8, game.TileTextures);
 
-                // Landing on type 3 starts it crumbling; it is gone once its animation ends.
+                // Landing on type 3 starts it crumbling; it is gone once its animation ends. The
+                // wait stops there, before the robot falls through into the lava.
                 Land(run, 13, 990);
-                run.Frames(40);
+                for (int i = 0; i < 40 && tiles[13, 990].Enabled; i++)
+                    run.Frames(1);
                 Assert.False(tiles[13, 990].Enabled);
 
                 // Type 6 throws a hard landing back up.
